@@ -351,7 +351,7 @@ public class GameSystem : Singleton<GameSystem>
     #endregion
 
     #region Network
-    public static System.Collections.IEnumerator HasPlatformGotAccess(Action callbackSuccess, Action<int, Action> callbackFailed, int _retryNumber)
+    public static System.Collections.IEnumerator HasPlatformGotAccess(Action callbackSuccess, Action<int, Action> callbackFailed, int _retryNumber = 0)
     {
         CreateLoadingPopup();
 
@@ -409,7 +409,7 @@ public class GameSystem : Singleton<GameSystem>
         }
     }
 
-    public static System.Collections.IEnumerator CheckLoginZing(Action<bool, string> callbackSuccess, Action<int, CheckLoginValues, Action<bool, string>> callbackFailed, CheckLoginValues data, int _retryNumber)
+    public static System.Collections.IEnumerator CheckLoginZing(Action<bool, string> callbackSuccess, Action<int, CheckLoginValues, Action<bool, string>> callbackFailed, CheckLoginValues data, int _retryNumber = 0)
     {
         CreateLoadingPopup();
 
@@ -497,7 +497,7 @@ public class GameSystem : Singleton<GameSystem>
         }
     }
 
-    public static System.Collections.IEnumerator UpdateLoginAnalytics(Action callbackSuccess, Action<int, UpdateLoginAnalyticsValues, Action> callbackFailed, UpdateLoginAnalyticsValues data, int _retryNumber)
+    public static System.Collections.IEnumerator UpdateLoginAnalytics(Action callbackSuccess, Action<int, UpdateLoginAnalyticsValues, Action> callbackFailed, UpdateLoginAnalyticsValues data, int _retryNumber = 0)
     {
         CreateLoadingPopup();
 
@@ -546,7 +546,7 @@ public class GameSystem : Singleton<GameSystem>
         }
     }
 
-    public static System.Collections.IEnumerator CheckVersionForUpdate(Action callbackSuccess, Action<int, CheckVersionForUpdateValues, Action> callbackFailed, CheckVersionForUpdateValues data, int _retryNumber)
+    public static System.Collections.IEnumerator CheckVersionForUpdate(Action callbackSuccess, Action<int, CheckVersionForUpdateValues, Action> callbackFailed, CheckVersionForUpdateValues data, int _retryNumber = 0)
     {
         CreateLoadingPopup();
 
@@ -593,7 +593,7 @@ public class GameSystem : Singleton<GameSystem>
         }
     }
 
-    public static System.Collections.IEnumerator PostEyeTrackingAssessmentData(Action callbackSuccess, Action<int, PostEyeTrackingAssessmentDataValues, Action> callbackFailed, PostEyeTrackingAssessmentDataValues data, int _retryNumber)
+    public static System.Collections.IEnumerator PostEyeTrackingAssessmentData(Action callbackSuccess, Action<int, PostEyeTrackingAssessmentDataValues, Action> callbackFailed, PostEyeTrackingAssessmentDataValues data, int _retryNumber = 0)
     {
         CreateLoadingPopup();
 
@@ -657,7 +657,7 @@ public class GameSystem : Singleton<GameSystem>
         }
     }
 
-    public static System.Collections.IEnumerator PostPupilSizeData(Action callbackSuccess, Action<int, PostPupilSizeDataValues, Action> callbackFailed, PostPupilSizeDataValues data, int _retryNumber)
+    public static System.Collections.IEnumerator PostPupilSizeData(Action callbackSuccess, Action<int, PostPupilSizeDataValues, Action> callbackFailed, PostPupilSizeDataValues data, int _retryNumber = 0)
     {
         CreateLoadingPopup();
 
@@ -710,7 +710,7 @@ public class GameSystem : Singleton<GameSystem>
         }
     }
 
-    public static System.Collections.IEnumerator GetUserAssessmentSessions(Action callbackSuccess, Action<int, GetUserAssessmentSessionsValues, Action> callbackFailed, GetUserAssessmentSessionsValues data, int _retryNumber)
+    public static System.Collections.IEnumerator GetUserAssessmentSessions(Action callbackSuccess, Action<int, GetUserAssessmentSessionsValues, Action> callbackFailed, GetUserAssessmentSessionsValues data, int _retryNumber = 0)
     {
         CreateLoadingPopup();
 
@@ -769,7 +769,7 @@ public class GameSystem : Singleton<GameSystem>
         }
     }
 
-    public static System.Collections.IEnumerator GetAssessmentSessionInfo(Action callbackSuccess, Action<int, GetAssessmentSessionInfoValues, Action> callbackFailed, GetAssessmentSessionInfoValues data, int _retryNumber)
+    public static System.Collections.IEnumerator GetAssessmentSessionInfo(Action callbackSuccess, Action<int, GetAssessmentSessionInfoValues, Action> callbackFailed, GetAssessmentSessionInfoValues data, int _retryNumber = 0)
     {
         CreateLoadingPopup();
 
@@ -829,7 +829,7 @@ public class GameSystem : Singleton<GameSystem>
         }
     }
 
-    public static System.Collections.IEnumerator AddNewAssessmentSessionInfo(Action callbackSuccess, Action<int, AddNewAssessmentSessionInfoValues, Action> callbackFailed, AddNewAssessmentSessionInfoValues data, int _retryNumber)
+    public static System.Collections.IEnumerator AddNewAssessmentSessionInfo(Action callbackSuccess, Action<int, AddNewAssessmentSessionInfoValues, Action> callbackFailed, AddNewAssessmentSessionInfoValues data, int _retryNumber = 0)
     {
         CreateLoadingPopup();
 
@@ -891,7 +891,7 @@ public class GameSystem : Singleton<GameSystem>
         }
     }
 
-    public static System.Collections.IEnumerator UpdateAssessmentSessionInfo(Action callbackSuccess, Action<int, UpdateAssessmentSessionInfoValues, Action> callbackFailed, UpdateAssessmentSessionInfoValues data, int _retryNumber)
+    public static System.Collections.IEnumerator UpdateAssessmentSessionInfo(Action callbackSuccess, Action<int, UpdateAssessmentSessionInfoValues, Action> callbackFailed, UpdateAssessmentSessionInfoValues data, int _retryNumber = 0)
     {
         CreateLoadingPopup();
 
@@ -951,7 +951,7 @@ public class GameSystem : Singleton<GameSystem>
         }
     }
 
-    public static System.Collections.IEnumerator GetAssessmentFilesInfo(Action callbackSuccess, Action<int, GetAssessmentFilesInfoValues, Action> callbackFailed, GetAssessmentFilesInfoValues data, int _retryNumber)
+    public static System.Collections.IEnumerator GetAssessmentFilesInfo(Action callbackSuccess, Action<int, GetAssessmentFilesInfoValues, Action> callbackFailed, GetAssessmentFilesInfoValues data, int _retryNumber = 0)
     {
         CreateLoadingPopup();
 
@@ -1022,7 +1022,7 @@ public class GameSystem : Singleton<GameSystem>
         }
     }
 
-    public static System.Collections.IEnumerator GetWebGLAssessmentFilesInfo(Action<GetWebGLAssessmentFilesInfoValues> callbackSuccess, Action<int, GetWebGLAssessmentFilesInfoValues, Action<GetWebGLAssessmentFilesInfoValues>> callbackFailed, GetWebGLAssessmentFilesInfoValues data, int _retryNumber)
+    public static System.Collections.IEnumerator GetWebGLAssessmentFilesInfo(Action<GetWebGLAssessmentFilesInfoValues> callbackSuccess, Action<int, GetWebGLAssessmentFilesInfoValues, Action<GetWebGLAssessmentFilesInfoValues>> callbackFailed, GetWebGLAssessmentFilesInfoValues data, int _retryNumber = 0)
     {
         CreateLoadingPopup();
 
@@ -1091,7 +1091,7 @@ public class GameSystem : Singleton<GameSystem>
         }
     }
 
-    public static System.Collections.IEnumerator GetAssessmentFile(Action<GetAssessmentFileValues> callbackSuccess, Action<int, GetAssessmentFileValues, Action<GetAssessmentFileValues>> callbackFailed, GetAssessmentFileValues data, int _retryNumber)
+    public static System.Collections.IEnumerator GetAssessmentFile(Action<GetAssessmentFileValues> callbackSuccess, Action<int, GetAssessmentFileValues, Action<GetAssessmentFileValues>> callbackFailed, GetAssessmentFileValues data, int _retryNumber = 0)
     {
         CreateLoadingPopup();
 
@@ -1162,7 +1162,7 @@ public class GameSystem : Singleton<GameSystem>
         }
     }
 
-    public static System.Collections.IEnumerator GetAssessmentSessionState(Action callbackSuccess, Action<int, GetAssessmentSessionStateValues, Action> callbackFailed, GetAssessmentSessionStateValues data, int _retryNumber)
+    public static System.Collections.IEnumerator GetAssessmentSessionState(Action callbackSuccess, Action<int, GetAssessmentSessionStateValues, Action> callbackFailed, GetAssessmentSessionStateValues data, int _retryNumber = 0)
     {
         CreateLoadingPopup();
 
@@ -1223,7 +1223,7 @@ public class GameSystem : Singleton<GameSystem>
         }
     }
 
-    public static System.Collections.IEnumerator VerifyUserID(Action callbackSuccess, Action<int, VerifyUserIDValues, Action> callbackFailed, VerifyUserIDValues data, int _retryNumber)
+    public static System.Collections.IEnumerator VerifyUserID(Action callbackSuccess, Action<int, VerifyUserIDValues, Action> callbackFailed, VerifyUserIDValues data, int _retryNumber = 0)
     {
         CreateLoadingPopup();
 
@@ -1271,7 +1271,7 @@ public class GameSystem : Singleton<GameSystem>
         }
     }
 
-    public static System.Collections.IEnumerator SearchEyeTrackingAccounts(Action<bool, string> callbackSuccess, Action<int, SearchEyeTrackingAccountValues, Action<bool, string>> callbackFailed, SearchEyeTrackingAccountValues data, int _retryNumber)
+    public static System.Collections.IEnumerator SearchEyeTrackingAccounts(Action<bool, string> callbackSuccess, Action<int, SearchEyeTrackingAccountValues, Action<bool, string>> callbackFailed, SearchEyeTrackingAccountValues data, int _retryNumber = 0)
     {
         CreateLoadingPopup();
 
@@ -1342,7 +1342,7 @@ public class GameSystem : Singleton<GameSystem>
         }
     }
 
-    public static System.Collections.IEnumerator GetAssessmentPermissionsData(Action callbackSuccess, Action<int, GetAssessmentPermissionsDataValues, Action> callbackFailed, GetAssessmentPermissionsDataValues data, int _retryNumber)
+    public static System.Collections.IEnumerator GetAssessmentPermissionsData(Action callbackSuccess, Action<int, GetAssessmentPermissionsDataValues, Action> callbackFailed, GetAssessmentPermissionsDataValues data, int _retryNumber = 0)
     {
         CreateLoadingPopup();
 
@@ -1401,7 +1401,7 @@ public class GameSystem : Singleton<GameSystem>
         }
     }
 
-    public static System.Collections.IEnumerator GetAppLinks(Action callbackSuccess, Action<int, Action> callbackFailed, int _retryNumber)
+    public static System.Collections.IEnumerator GetAppLinks(Action callbackSuccess, Action<int, Action> callbackFailed, int _retryNumber = 0)
     {
         CreateLoadingPopup();
 
@@ -1637,7 +1637,7 @@ public class GameSystem : Singleton<GameSystem>
         });
     }
 
-    public static void CreateGeneralPopup(string titleText, string errorContentText, Action okDismissAction, bool showOkDismissButton = true)
+    public static void CreateGeneralPopup(string titleText, string errorContentText, Action okDismissAction = null, bool showOkDismissButton = true)
     {
         var generalPopup = GetGeneralPopup();
 
@@ -1727,7 +1727,7 @@ public class GameSystem : Singleton<GameSystem>
         }
     }
 
-    public bool CheckEyeTrackingDeviceConnection(Action okDismissAction)
+    public bool CheckEyeTrackingDeviceConnection(Action okDismissAction = null)
     {
         if (m_controllerType == ControllerType.Tobii)
         {
@@ -1754,7 +1754,7 @@ public class GameSystem : Singleton<GameSystem>
            okDismissAction);
     }
 
-    public static void CreateUserIDPopup(Action continueNextStepAction, Action dismissAction)
+    public static void CreateUserIDPopup(Action continueNextStepAction, Action dismissAction = null)
     {
         var userIDPopup = GetUserIDPopup();
 
@@ -2266,14 +2266,14 @@ public class GameSystem : Singleton<GameSystem>
         public string testType;
         public bool loadPlayback;
 
-        public GetAssessmentFileValues(string _mode, string _fileType, string _rawDataFullRemoteURL, string _reportDataFullRemoteURL, string _testType, bool _loadPlayback)
+        public GetAssessmentFileValues(string mode, string type, string rawDataFullRemoteURL, string reportDataFullRemoteURL, string testType, bool loadPlayback)
         {
-            mode = _mode;
-            fileType = _fileType;
-            rawDataFullRemoteURL = _rawDataFullRemoteURL;
-            reportDataFullRemoteURL = _reportDataFullRemoteURL;
-            testType = _testType;
-            loadPlayback = _loadPlayback;
+            this.mode = mode;
+            fileType = type;
+            this.rawDataFullRemoteURL = rawDataFullRemoteURL;
+            this.reportDataFullRemoteURL = reportDataFullRemoteURL;
+            this.testType = testType;
+            this.loadPlayback = loadPlayback;
         }
     }
 

@@ -678,7 +678,7 @@ public class PerformanceDisplay : MonoBehaviour
 	/// that source are rebuilt from scratch. Arrows are drawn only when renderGraph is set. Centre
 	/// and smooth pursuit tests are skipped because they have no target jumps.
 	/// </summary>
-	public void AssessGraph(AssessType assessDisplayType, bool renderGraph)
+	public void AssessGraph(AssessType assessDisplayType, bool renderGraph = false)
 	{
 		if (m_isCentreAssessment || m_isSmoothPursuitAssessment)
 		{
@@ -869,7 +869,7 @@ public class PerformanceDisplay : MonoBehaviour
 						PerformanceTracking.Instance.GetPerformanceStats().SetReactionSpeed(k, 0f, assessDisplayType);
 						if (PerformanceTracking.Instance.GetPerformanceStats().GetSlowReactionsBooleanList(assessDisplayType)[k])
 						{
-							PerformanceTracking.Instance.GetPerformanceStats().SetSlowReaction(k, assessDisplayType, status: false);
+							PerformanceTracking.Instance.GetPerformanceStats().SetSlowReaction(k, assessDisplayType, value: false);
 						}
 						if (renderGraph)
 						{

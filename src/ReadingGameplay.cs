@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Line2D;
-using Tobii.Gaming;
 using TMPro;
 #if UNITY_EDITOR
 using UnityEditor;

@@ -3,6 +3,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 using Microsoft.Win32;
 using UnityEngine;
+using Debug = UnityEngine.Debug;
 
 /// <summary>
 /// Watches for the vendor configuration tool and opens it, on Windows through the per-user

@@ -149,7 +149,7 @@ public class ViewAssessmentsResultsManager : MonoBehaviour
                                     LoadRequiredDataWithDataAccessLevel
                                     (
                                         fileInfo,
-                                        testType == ModeType.Assessment_Center ? GameSystem.EyeTrackingDataAccessLevel.DATA_ONLY : GameSystem.EyeTrackingDataAccessLevel.PLAYBACKS_TABLES_GRAPHS,
+                                        testType == ModeType.Assessment_Center ? GameSystem.EyeTrackingDataAccessLevel.PLAYBACKS_TABLES : GameSystem.EyeTrackingDataAccessLevel.PLAYBACKS_TABLES_GRAPHS,
                                         isReading
                                     );
 

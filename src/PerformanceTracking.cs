@@ -1,0 +1,50 @@
+using UnityEngine;
+
+/// <summary>
+/// Gives the scene's recorder, display and stats. They are held from Awake on, because the display's
+/// object is switched off later and could no longer be found; the recorder must not sit on that object.
+/// </summary>
+public class PerformanceTracking : MonoBehaviour
+{
+    public static PerformanceTracking Instance { get; private set; }
+
+    [SerializeField]
+    private PerformanceRecorder m_performanceRecorder;
+    [SerializeField]
+    private PerformanceDisplay m_performanceDisplay;
+    [SerializeField]
+    private PerformanceStats m_performanceStats;
+
+    private void Awake()
+    {
+        Instance = this;
+
+        if (m_performanceRecorder == null)
+        {
+            m_performanceRecorder = FindObjectOfType<PerformanceRecorder>();
+        }
+        if (m_performanceDisplay == null)
+        {
+            m_performanceDisplay = FindObjectOfType<PerformanceDisplay>();
+        }
+        if (m_performanceStats == null)
+        {
+            m_performanceStats = FindObjectOfType<PerformanceStats>();
+        }
+    }
+
+    public PerformanceRecorder GetPerformanceRecorder()
+    {
+        return m_performanceRecorder;
+    }
+
+    public PerformanceDisplay GetPerformanceDisplay()
+    {
+        return m_performanceDisplay;
+    }
+
+    public PerformanceStats GetPerformanceStats()
+    {
+        return m_performanceStats;
+    }
+}

@@ -1,0 +1,81 @@
+// Stands in for the engine's scene files: which of the program's components each scene holds, and
+// the few serialized values a job cannot run without. Everything else is a blank placeholder.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+[AttributeUsage(AttributeTargets.Method)]
+public class SceneAttribute : Attribute
+{
+    public readonly string Name;
+    public SceneAttribute(string name) { Name = name; }
+}
+
+public static partial class SceneTable
+{
+    const BindingFlags AnyInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+
+    static readonly Dictionary<string, MethodInfo> s_scenes = typeof(SceneTable)
+        .GetMethods(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public)
+        .Where(m => m.GetCustomAttribute<SceneAttribute>() != null)
+        .ToDictionary(m => m.GetCustomAttribute<SceneAttribute>().Name);
+
+    public static IEnumerable<string> Names => s_scenes.Keys;
+
+    // Every scene holds the GameSystemHolder, so any scene can be the first one opened.
+    public static void Build(string scene)
+    {
+        if (!s_scenes.TryGetValue(scene, out MethodInfo build))
+            throw new ArgumentException("no scene " + scene);
+        Set(Add<GameSystemHolder>("GameSystemHolder"), "m_gameSystemPrefab", Program.GameSystemPrefab);
+        build.Invoke(null, null);
+    }
+
+    // A placeholder object holding the given components, added in order.
+    static GameObject Object(string name, params Type[] components)
+    {
+        GameObject g = EngineHost.CreatePlaceholder(name);
+        foreach (Type t in components) g.AddComponent(t);
+        return g;
+    }
+
+    static T Add<T>(string name) where T : Component => Object(name, typeof(T)).GetComponent<T>();
+
+    static void Set(object component, string field, object value) =>
+        component.GetType().GetField(field, AnyInstance).SetValue(component, value);
+
+    static T Get<T>(object component, string field) =>
+        (T)component.GetType().GetField(field, AnyInstance).GetValue(component);
+
+    // A scene object that starts hidden (a popup until the code opens it).
+    static void Hide(object component, params string[] fields)
+    {
+        foreach (string f in fields)
+        {
+            object value = Get<object>(component, f);
+            (value as GameObject ?? ((Component)value).gameObject).SetActive(false);
+        }
+    }
+
+    [Scene("EntryPoint")]
+    static void EntryPointScene() => Add<EntryPoint>("EntryPoint");
+
+    [Scene("EyeTrackingSystemCheck")]
+    static void SystemCheckScene()
+    {
+        var check = Object("SystemCheck", typeof(EyeTrackingSystemCheck), typeof(TobiiServicesManager), typeof(TobiiConfigurationAppManager))
+            .GetComponent<EyeTrackingSystemCheck>();
+        Hide(check, "tobiiConfigurationInstallPopup", "tobiiConfigurationCertifyPopup", "rerunSystemCheckPopup");
+    }
+
+    [Scene("EyeTrackingLogin")]
+    static void LoginScene() => Add<EyeTrackingLogin>("Login");
+
+    [Scene("HeadPoseTest")]
+    static void HeadPoseTestScene() => Add<HeadPoseTest>("HeadPoseTest");
+
+    [Scene("ReportFileGenerator")]
+    static void ReportFileGeneratorScene() => Add<ReportFileGenerator>("ReportFileGenerator");
+}
