@@ -59,6 +59,17 @@ public static partial class SceneTable
         }
     }
 
+    // Prefab content the code relies on before it looks the parts up: children made ahead, by path.
+    static void Shape(string resource, params string[] paths)
+    {
+        Transform prefab = Resources.Load<Transform>(resource);
+        foreach (string path in paths)
+        {
+            Transform t = prefab;
+            foreach (string name in path.Split('/')) t = t.Find(name);
+        }
+    }
+
     [Scene("EntryPoint")]
     static void EntryPointScene() => Add<EntryPoint>("EntryPoint");
 
