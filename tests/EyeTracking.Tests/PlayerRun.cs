@@ -2,7 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Threading.Tasks;
+using System.Text;
+using System.Threading;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
@@ -40,22 +41,74 @@ public sealed class PlayerRun
         }
     }
 
-    // Runs the commands (one a line) and gives back what the player printed.
-    public string Run(string server, string commands, params string[] args)
+    // Starts the player; commands are then typed with Send, as a user types them.
+    public Session Start(string server, params string[] args)
     {
-        var start = new ProcessStartInfo("dotnet")
-        {
-            RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true,
-        };
+        var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
         start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Player.dll"));
         if (server != null) { start.ArgumentList.Add("--server"); start.ArgumentList.Add(server); }
         foreach (string a in args) start.ArgumentList.Add(a);
         start.Environment["EYETRACKING_PREFS"] = PrefsPath;
-        using Process player = Process.Start(start);
-        Task<string> output = player.StandardOutput.ReadToEndAsync(), errors = player.StandardError.ReadToEndAsync();
-        player.StandardInput.Write(commands.Replace("\r", "") + "\nquit\n");
-        player.StandardInput.Close();
-        if (!player.WaitForExit(180_000)) player.Kill(true);
-        return output.Result + errors.Result;
+        return new Session(Process.Start(start));
+    }
+
+    // Runs the commands (one a line), then quits, and gives back what the player printed.
+    public string Run(string server, string commands, params string[] args)
+    {
+        using Session player = Start(server, args);
+        player.Send(commands + "\nquit");
+        return player.Finish();
+    }
+
+    public sealed class Session : IDisposable
+    {
+        readonly Process m_process;
+        readonly StringBuilder m_output = new StringBuilder();
+
+        public Session(Process process)
+        {
+            m_process = process;
+            m_process.OutputDataReceived += (_, e) => { lock (m_output) m_output.Append(e.Data).Append('\n'); };
+            m_process.ErrorDataReceived += (_, e) => { lock (m_output) m_output.Append(e.Data).Append('\n'); };
+            m_process.BeginOutputReadLine();
+            m_process.BeginErrorReadLine();
+        }
+
+        public string Output { get { lock (m_output) return m_output.ToString(); } }
+
+        public void Send(string commands)
+        {
+            try
+            {
+                m_process.StandardInput.Write(commands.Replace("\r", "") + "\n");
+                m_process.StandardInput.Flush();
+            }
+            catch (IOException) { } // the player has already ended
+        }
+
+        // Waits until the player has printed the text (or has ended), and gives back all it printed.
+        public string WaitFor(string text, int seconds = 60)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!Output.Contains(text) && !m_process.HasExited && clock.Elapsed.TotalSeconds < seconds) Thread.Sleep(50);
+            return Output;
+        }
+
+        public bool HasEnded(int seconds = 30) => m_process.WaitForExit(seconds * 1000);
+
+        // Closes the input and waits for the player to end.
+        public string Finish()
+        {
+            try { m_process.StandardInput.Close(); } catch (IOException) { }
+            if (!m_process.WaitForExit(180_000)) m_process.Kill(true);
+            m_process.WaitForExit();
+            return Output;
+        }
+
+        public void Dispose()
+        {
+            if (!m_process.HasExited) m_process.Kill(true);
+            m_process.Dispose();
+        }
     }
 }

@@ -37,7 +37,7 @@ public class ZingTobiiEyeTrackerTests
 	}
 
 	[Fact]
-	public void CalibrationIsRefusedWithNoUserPresent ()
+	public async Task CalibrationIsRefusedWithNoUserPresent ()
 	{
 		SimulatedDevice.SetGazeOff ();
 		ZingTobiiEyeTracker tracker = StartTracker ();
@@ -46,7 +46,7 @@ public class ZingTobiiEyeTrackerTests
 
 		Assert.True ( tracker.StartCalibration ( tobii_enabled_eye_t.TOBII_ENABLED_EYE_BOTH ) );
 		// Collected on a worker thread, as the calibration manager does.
-		Assert.Equal ( tobii_error_t.TOBII_ERROR_OPERATION_FAILED, Task.Run ( () => tracker.CollectCalibrationData ( 0.5f, 0.5f ) ).Result );
+		Assert.Equal ( tobii_error_t.TOBII_ERROR_OPERATION_FAILED, await Task.Run ( () => tracker.CollectCalibrationData ( 0.5f, 0.5f ) ) );
 		Assert.Equal ( tobii_error_t.TOBII_ERROR_OPERATION_FAILED, tracker.ComputeAndApplyCalibrationData () );
 		tracker.StopCalibration ();
 	}
