@@ -94,7 +94,13 @@ public sealed class PlayerRun
             return Output;
         }
 
-        public bool HasEnded(int seconds = 30) => m_process.WaitForExit(seconds * 1000);
+        // True once the player has ended by itself (its output then read to the end).
+        public bool HasEnded(int seconds = 30)
+        {
+            if (!m_process.WaitForExit(seconds * 1000)) return false;
+            m_process.WaitForExit();
+            return true;
+        }
 
         // Closes the input and waits for the player to end.
         public string Finish()
