@@ -81,9 +81,6 @@ public static partial class SceneTable
         Hide(check, "tobiiConfigurationInstallPopup", "tobiiConfigurationCertifyPopup", "rerunSystemCheckPopup");
     }
 
-    [Scene("EyeTrackingLogin")]
-    static void LoginScene() => Add<EyeTrackingLogin>("Login");
-
     [Scene("HeadPoseTest")]
     static void HeadPoseTestScene() => Add<HeadPoseTest>("HeadPoseTest");
 

@@ -1,0 +1,30 @@
+// Stands in for the engine's scene files of login, participant search and the minimal user home.
+using UnityEngine;
+
+public static partial class SceneTable
+{
+    [Scene("EyeTrackingLogin")]
+    static void LoginScene() => Add<EyeTrackingLogin>("Login");
+
+    // The search popup holds its keyword field, test-accounts toggle, result rows and page info; it opens on the first result.
+    [Scene("EyeTrackingSearchHub")]
+    static void SearchHubScene()
+    {
+        Add<EyeTrackingSearchHub>("SearchHub");
+        var search = Add<SearchEyeTrackingAccountsManager>("SearchAccounts");
+        Transform popup = search.searchEyeTrackingAccountsPopup;
+        foreach (Component part in new Component[] { search.searchKeywordInputField, search.testAccountsToggle, search.searchEyeTrackingAccountsContainer,
+            search.pageNumbersText, search.pageLeftButton, search.pageRightButton })
+            part.transform.SetParent(popup);
+        Hide(search, "searchEyeTrackingAccountsPopup");
+    }
+
+    // Minimal user home (issue 6 writes the real one): enough for its Start to show the chosen participant.
+    [Scene("EyeTrackingUserHome")]
+    static void UserHomeScene()
+    {
+        GameObject home = Object("UserHome", typeof(EyeTrackingUserHome), typeof(TobiiCalibrationManager), typeof(ViewAssessmentsManager), typeof(ViewAssessmentsResultsManager));
+        Hide(home.GetComponent<ViewAssessmentsManager>(), "viewAssessmentsManagerPopup");
+        Hide(home.GetComponent<ViewAssessmentsResultsManager>(), "viewAssessmentsResultsPopup");
+    }
+}
