@@ -26,6 +26,9 @@ public static class Commands
                 case "wait":
                     for (int n = (int)Math.Round(F(w[1]) * 60); n > 0 && !EngineHost.QuitRequested; n--) EngineHost.Step();
                     break;
+                case "sleep":
+                    for (var end = DateTime.Now.AddSeconds(F(w[1])); DateTime.Now < end && !EngineHost.QuitRequested; System.Threading.Thread.Sleep(16)) EngineHost.Step();
+                    break;
                 case "show": Console.Write(Show()); break;
                 case "call": Call(w[1], w.Skip(2).ToArray()); break;
                 case "set": Set(w[1], string.Join(" ", w.Skip(2))); break;
@@ -121,6 +124,7 @@ public static class Commands
                     case Button b: text.Append(" [button]"); break;
                     case TMP_Dropdown d: text.Append(" [dropdown " + string.Join("|", d.options.Select(o => o.text)) + " = " + d.value + "]"); break;
                     case TextMeshProUGUI t: if (!string.IsNullOrEmpty(t.text)) text.Append(" \"" + t.text.Replace("\n", "\\n") + "\""); break;
+                    case Image i: if (i.color != Color.white) text.Append(" [colour " + i.color + "]"); break;
                     case Line2D.Line2DRenderer l: text.Append(" [line " + l.points.Count + " points]"); break;
                 }
             }

@@ -44,7 +44,7 @@ public static class Program
                 Commands.Run(command);
                 continue;
             }
-            if (lines.IsCompleted) Commands.Run("quit");
+            if (lines.IsCompleted) { Commands.Run("quit"); continue; }
             EngineHost.Step();
             frames++;
             // Real time between commands: one frame every 1/60 s of the wall clock.

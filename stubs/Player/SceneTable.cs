@@ -73,14 +73,6 @@ public static partial class SceneTable
     [Scene("EntryPoint")]
     static void EntryPointScene() => Add<EntryPoint>("EntryPoint");
 
-    [Scene("EyeTrackingSystemCheck")]
-    static void SystemCheckScene()
-    {
-        var check = Object("SystemCheck", typeof(EyeTrackingSystemCheck), typeof(TobiiServicesManager), typeof(TobiiConfigurationAppManager))
-            .GetComponent<EyeTrackingSystemCheck>();
-        Hide(check, "tobiiConfigurationInstallPopup", "tobiiConfigurationCertifyPopup", "rerunSystemCheckPopup");
-    }
-
     [Scene("EyeTrackingLogin")]
     static void LoginScene() => Add<EyeTrackingLogin>("Login");
 

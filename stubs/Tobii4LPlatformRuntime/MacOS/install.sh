@@ -1,7 +1,7 @@
 #!/bin/sh
-# Stand-in for the tracker-services installer: there are no services to install here. Like the real
-# installer it removes an older install first, then installs, and records both steps' results in
-# the folder it is given (the program reads these markers).
+# Stand-in for the tracker-services installer: there are no services to install here. It records
+# its results in the folder it is given: the removal of an older install, then the install (the
+# program's install check wants both markers).
 dir="${1:-$(dirname "$0")}"
 echo "UNINSTALLATION_SUCCESSFUL" > "$dir/uninstallation_state.txt"
 echo "INSTALLATION_SUCCESSFUL" > "$dir/installation_state.txt"
