@@ -26,9 +26,6 @@ public static class Commands
                 case "wait":
                     for (int n = (int)Math.Round(F(w[1]) * 60); n > 0 && !EngineHost.QuitRequested; n--) EngineHost.Step();
                     break;
-                case "sleep":
-                    for (var end = DateTime.Now.AddSeconds(F(w[1])); DateTime.Now < end && !EngineHost.QuitRequested; System.Threading.Thread.Sleep(16)) EngineHost.Step();
-                    break;
                 case "show": Console.Write(Show()); break;
                 case "call": Call(w[1], w.Skip(2).ToArray()); break;
                 case "set": Set(w[1], string.Join(" ", w.Skip(2))); break;

@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Threading;
 using Xunit;
 
 // The system check (PLAN.md job 3), run as a user does; a row's tick colour says done or not done.
@@ -11,6 +13,13 @@ public class SystemCheckTests
     static string Tick(string step) => Rows + step + "_CHECKLIST_ITEM/TickArea/Tick";
     static string Action(string step) => Rows + step + "_CHECKLIST_ITEM/TextArea/ActionButton";
     static string[] Screens(string output) => output.Split("-- EyeTrackingSystemCheck\n");
+
+    // The installer stand-in runs in real time while the user reads the loading popup.
+    static void Installer(PlayerRun.Session player)
+    {
+        player.WaitFor("LoadingPopup(Clone)");
+        Thread.Sleep(500);
+    }
 
     [Fact]
     public void FirstStartShowsTheChecklist()
@@ -30,8 +39,11 @@ public class SystemCheckTests
     public void InstallingServicesTicksTheRowAndStartsTheTrackerAgain()
     {
         using var server = new TestServer();
-        string[] screens = Screens(new PlayerRun().Run(server.Url,
-            $"wait 2\nclick {Action(Services)}\nwait 1\nshow\nsleep 0.5\nwait 2.5\nshow\nclick {Ok}\nwait 0.5\nshow"));
+        using var player = new PlayerRun().Start(server.Url);
+        player.Send($"wait 2\nclick {Action(Services)}\nwait 1\nshow");
+        Installer(player);
+        player.Send($"wait 2.5\nshow\nclick {Ok}\nwait 0.5\nshow\nquit");
+        string[] screens = Screens(player.Finish());
         Assert.Contains("LoadingPopup(Clone)", screens[1]);
         Assert.DoesNotContain("ZingTobiiEyeTracker", screens[1]);
         Assert.Contains("Content \"Tobii Services installation attempted\"", screens[2]);
@@ -86,9 +98,11 @@ public class SystemCheckTests
     public void UninstallingServicesResetsTheChecklist()
     {
         using var server = new TestServer();
-        string[] screens = Screens(new PlayerRun().Run(server.Url,
-            $"wait 2\nclick {Force}forceTobiiServicesInstallButton\nwait 0.5\nclick {DebugButtons}UninstallServicesButton\n" +
-            $"sleep 0.5\nwait 3\nshow\nclick {Ok}\nwait 1\nshow", "--development"));
+        using var player = new PlayerRun().Start(server.Url, "--development");
+        player.Send($"wait 2\nclick {Force}forceTobiiServicesInstallButton\nwait 0.5\nclick {DebugButtons}UninstallServicesButton\nshow");
+        Installer(player);
+        player.Send($"wait 3\nshow\nclick {Ok}\nwait 1\nshow\nquit");
+        string[] screens = Screens(player.Finish()).Skip(1).ToArray();
         Assert.Contains("Content \"Tobii Services uninstallation attempted\"", screens[1]);
         Assert.Contains(Tick(Services) + Done, screens[1]);
         Assert.Contains(Tick(Services) + NotDone, screens[2]);
