@@ -1,6 +1,4 @@
-// Stands in for the engine's system-check scene file: the checklist's row prefab, the colours of its
-// ticks, the popups and the buttons wired to the methods they call.
-using System.Collections.Generic;
+// Stands in for the engine's system-check scene file: the checklist's row prefab, the popups and the buttons wired to the methods they call.
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -16,12 +14,6 @@ public static partial class SceneTable
         Hide(check, "tobiiConfigurationInstallPopup", "tobiiConfigurationCertifyPopup", "rerunSystemCheckPopup");
         // A row's parts exist before the row is filled in, so a row whose earlier step is open hides them all.
         Shape("SystemChecklistItem", "TickArea/Tick", "TextArea/Text", "TextArea/ActionButton/Text");
-        // The ticks' colours: done (Secondary) and not done (Grey).
-        Resources.Load<ColourBank>("ColourBank").appColours.colourBankData = new List<ColourBank.ColourBankDataEntry>
-        {
-            new ColourBank.ColourBankDataEntry { colourType = ColourBank.ColourType.Secondary, colour = Color.green },
-            new ColourBank.ColourBankDataEntry { colourType = ColourBank.ColourType.Grey, colour = new Color(0.5f, 0.5f, 0.5f) },
-        };
 
         OnClick(check.loginButton, check.GoToLoginScreen);
         OnClick(check.rerunSystemCheckButton, () => check.ToggleRerunSystemCheckPopup());

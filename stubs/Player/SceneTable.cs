@@ -30,6 +30,13 @@ public static partial class SceneTable
         if (!s_scenes.TryGetValue(scene, out MethodInfo build))
             throw new ArgumentException("no scene " + scene);
         Set(Add<GameSystemHolder>("GameSystemHolder"), "m_gameSystemPrefab", Program.GameSystemPrefab);
+        // The colour bank prefab's palette, as far as the screens tell states apart by it: ticks are
+        // done (Secondary) or not done (Grey).
+        Resources.Load<ColourBank>("ColourBank").appColours.colourBankData = new List<ColourBank.ColourBankDataEntry>
+        {
+            new ColourBank.ColourBankDataEntry { colourType = ColourBank.ColourType.Secondary, colour = Color.green },
+            new ColourBank.ColourBankDataEntry { colourType = ColourBank.ColourType.Grey, colour = new Color(0.5f, 0.5f, 0.5f) },
+        };
         build.Invoke(null, null);
     }
 
