@@ -70,7 +70,7 @@ public class PreAssessmentInstructions : MonoBehaviour
         }
 
         // Skips the server call when it is already recorded, going straight to the success path.
-        if (GameSystem.assessmentSessionInfo.sessionInfo["instructions_done"] != "true")
+        if (!GameSystem.assessmentSessionInfo.sessionInfo.ContainsKey("instructions_done") || GameSystem.assessmentSessionInfo.sessionInfo["instructions_done"] != "true")
         {
             StartCoroutine(GameSystem.UpdateAssessmentSessionInfo(UpdateAssessmentSessionInfoSuccess, UpdateAssessmentSessionInfoFailed, new GameSystem.UpdateAssessmentSessionInfoValues(Singleton<GameSystem>.Instance.UserID, Singleton<GameSystem>.Instance.CurrentSessionGUID, "instructions_done", "true"), 0));
         }

@@ -121,9 +121,11 @@ public static class Commands
                     case Button b: text.Append(" [button]"); break;
                     case TMP_Dropdown d: text.Append(" [dropdown " + string.Join("|", d.options.Select(o => o.text)) + " = " + d.value + "]"); break;
                     case TextMeshProUGUI t: if (!string.IsNullOrEmpty(t.text)) text.Append(" \"" + t.text.Replace("\n", "\\n") + "\""); break;
+                    case Image i: if (i.color != Color.white) text.Append(" [colour " + i.color + "]"); break;
                     case Line2D.Line2DRenderer l: text.Append(" [line " + l.points.Count + " points]"); break;
                 }
             }
+            if (g.transform.localPosition != Vector3.zero) text.Append(" at " + g.transform.localPosition);
             text.Append('\n');
         }
         return text.ToString();
