@@ -6,12 +6,7 @@ using UnityEngine;
 public static partial class SceneTable
 {
     // A field's placeholder moved under another panel, as the scene nests it.
-    static Transform Nest(object component, string field, Transform parent)
-    {
-        Transform t = Get<Component>(component, field).transform;
-        t.SetParent(parent);
-        return t;
-    }
+    static void Nest(object component, string field, Transform parent) => Get<Component>(component, field).transform.SetParent(parent);
 
     // A field pointed at an object another component holds; its own placeholder goes.
     static void Repoint(object component, string field, Component value)
@@ -77,8 +72,6 @@ public static partial class SceneTable
         };
         // Checklist rows: their parts exist before the code hides each row's children in turn.
         Shape("AssessmentChecklistItem", "TickArea/Tick", "TextArea/Text", "ActionButton");
-        Shape("AssessmentEntry", "DateTime/Text", "AssessmentType/Text", "Status/Text", "Status/OpenButton/Text",
-            "AssessmentData/ResultsButton", "AssessmentData/ReportButton", "AssessmentData/Text");
     }
 
     // Only what finding a participant by ID needs, until the search hub's own entry is in the table.

@@ -1,6 +1,7 @@
 // Stands in for the eye tracker's stream engine: the calls the program's tracker class makes, served by SimulatedDevice.
 using System;
 using System.Collections.Generic;
+using System.Threading;
 
 namespace Tobii.StreamEngine
 {
@@ -31,6 +32,7 @@ namespace Tobii.StreamEngine
 		{
 			public bool Connected = true, Calibrating;
 			public int CalibrationPoints;
+			public long Frames, CollectedFrame;
 			public Action<GazePoint> GazePoint;
 			public Action<EyeData, EyeData> GazeData;
 			public Action<EyePosition, EyePosition> UserPositionGuide;
@@ -103,11 +105,17 @@ namespace Tobii.StreamEngine
 			return WithDevice ( device, false, d => d.UserPositionGuide = callback );
 		}
 
-		// Delivers the device's current state to the subscribed callbacks, on the calling thread.
+		// Delivers the device's current state to the subscribed callbacks, on the calling thread. Each
+		// call is a frame of data; while calibrating, the frame waits (briefly) to be collected from.
 		public static tobii_error_t ProcessCallbacks ( nint device )
 		{
 			Device found = null;
-			tobii_error_t result = WithDevice ( device, true, d => found = d );
+			tobii_error_t result = WithDevice ( device, true, d => {
+				found = d;
+				d.Frames++;
+				Monitor.PulseAll ( s_lock );
+				while ( d.Calibrating && d.CollectedFrame != d.Frames && Monitor.Wait ( s_lock, 50 ) ) { }
+			} );
 			if ( result != tobii_error_t.TOBII_ERROR_NO_ERROR ) {
 				return result;
 			}
@@ -134,10 +142,11 @@ namespace Tobii.StreamEngine
 
 		public static tobii_error_t CalibrationStart ( nint device, tobii_enabled_eye_t enabledEye )
 		{
-			return WithDevice ( device, true, d => { d.Calibrating = true; d.CalibrationPoints = 0; } );
+			return WithDevice ( device, true, d => { d.Calibrating = true; d.CalibrationPoints = 0; d.CollectedFrame = d.Frames; } );
 		}
 
-		// Collects at a point (0..1 from the top left) only while a user is seen.
+		// Collects at a point (0..1 from the top left) only while a user is seen, from a frame of data
+		// (a processing of callbacks) not yet collected; none within a second fails.
 		public static tobii_error_t CalibrationCollectData ( nint device, float x, float y )
 		{
 			tobii_error_t result = tobii_error_t.TOBII_ERROR_NO_ERROR;
@@ -147,7 +156,14 @@ namespace Tobii.StreamEngine
 				} else if ( !SimulatedDevice.Read ().UserPresent ) {
 					result = tobii_error_t.TOBII_ERROR_OPERATION_FAILED;
 				} else {
-					d.CalibrationPoints++;
+					while ( d.Frames == d.CollectedFrame && Monitor.Wait ( s_lock, 1000 ) ) { }
+					if ( d.Frames == d.CollectedFrame ) {
+						result = tobii_error_t.TOBII_ERROR_OPERATION_FAILED;
+					} else {
+						d.CollectedFrame = d.Frames;
+						d.CalibrationPoints++;
+						Monitor.PulseAll ( s_lock );
+					}
 				}
 			} );
 			return found != tobii_error_t.TOBII_ERROR_NO_ERROR ? found : result;

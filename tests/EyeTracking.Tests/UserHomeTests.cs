@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Text.Json;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Xunit;
 
 public class UserHomeTests
@@ -13,6 +14,7 @@ public class UserHomeTests
     const string NotDone = "/TickArea/Tick [colour RGBA(0.500, 0.500, 0.500, 1.000)]";
     const string NewSession = "call EyeTrackingUserHome.TakeAssessment\nwait 0.5\ncall ViewAssessmentsManager.StartNewSessionForUser\nwait 0.5\n"
         + "set ViewAssessmentsManager.typeSelectorDropdown 1\ncall ViewAssessmentsManager.StartNewSessionWithAssessmentType\nwait 1\n";
+    // The development build's force button for the instructions.
     const string Prepared = "call EyeTrackingUserHome.ForceInstructionsDone\nwait 0.5\n";
 
     // Login, then the participant found by ID: the user home.
@@ -23,25 +25,25 @@ public class UserHomeTests
         $"call EyeTrackingSearchHub.FindUserWithUserID\nwait 0.5\nset UserIDPopup.userIdField {participant}\ncall UserIDPopup.ContinueProcess\nwait 1\n";
 
     static string[] Screens(TestServer server, string commands) =>
-        Regex.Split(new PlayerRun().Run(server.Url, commands, "--scene", "EyeTrackingLogin"), "^-- ", RegexOptions.Multiline)[1..];
+        Regex.Split(new PlayerRun().Run(server.Url, commands, "--development", "--scene", "EyeTrackingLogin"), "^-- ", RegexOptions.Multiline)[1..];
 
-    static string Post(TestServer server, string endpoint, Dictionary<string, string> fields)
+    static async Task<string> Post(TestServer server, string endpoint, Dictionary<string, string> fields)
     {
         var form = new MultipartFormDataContent();
         foreach (var f in fields) form.Add(new StringContent(f.Value), f.Key);
         using var client = new HttpClient();
-        return client.PostAsync(server.Url + "cortex/1/EyeTracking/" + endpoint, form).Result.Content.ReadAsStringAsync().Result;
+        return await (await client.PostAsync(server.Url + "cortex/1/EyeTracking/" + endpoint, form)).Content.ReadAsStringAsync();
     }
 
     // A session of the standard type for P-2002, its instructions done and these tests uploaded
     // (a trailing 2 marks the second reading passage, told by its round index).
-    static void SessionWith(TestServer server, params string[] tests)
+    static async Task SessionWith(TestServer server, params string[] tests)
     {
-        string guid = JsonDocument.Parse(Post(server, "AddNewAssessmentSessionInfo.php",
+        string guid = JsonDocument.Parse(await Post(server, "AddNewAssessmentSessionInfo.php",
             new() { ["userID"] = "P-2002", ["logType"] = "zing", ["assessmentType"] = "0" })).RootElement.GetProperty("sessionGUID").GetString();
-        Post(server, "UpdateAssessmentSessionInfo.php", new() { ["userID"] = "P-2002", ["sessionGUID"] = guid, ["key"] = "instructions_done", ["value"] = "true" });
+        await Post(server, "UpdateAssessmentSessionInfo.php", new() { ["userID"] = "P-2002", ["sessionGUID"] = guid, ["key"] = "instructions_done", ["value"] = "true" });
         for (int i = 0; i < tests.Length; i++)
-            Post(server, "PostEyeTrackingAssessmentData.php", new()
+            await Post(server, "PostEyeTrackingAssessmentData.php", new()
             {
                 ["sessionGUID"] = guid, ["userID"] = "P-2002", ["mentorID"] = "M-1001", ["assessmentGUID"] = "A-" + i, ["testType"] = tests[i].TrimEnd('2'),
                 ["rawData"] = "{\"m_currentReadingRoundIndex\": " + (tests[i].EndsWith("2") ? 1 : 0) + "}", ["rawDataFilename"] = i + "-raw.json",
@@ -50,10 +52,10 @@ public class UserHomeTests
     }
 
     [Fact]
-    public void ViewAssessmentsListsTheSessionsOrNone()
+    public async Task ViewAssessmentsListsTheSessionsOrNone()
     {
         using var server = new TestServer();
-        SessionWith(server, "Assessment_Reading");
+        await SessionWith(server, "Assessment_Reading");
         string[] screens = Screens(server, Home("P-2002") + "call EyeTrackingUserHome.TakeAssessment\nwait 0.5\nshow\n"
             + "call EyeTrackingUserHome.CloseUserHomeAndGoToSearchHub\nwait 0.5\n" + Find("P-2001") + "call EyeTrackingUserHome.TakeAssessment\nwait 0.5\nshow");
         Assert.Matches(Entry + "/DateTime/Text \"\\d\\d/\\d\\d/\\d{4} \\d\\d:\\d\\d\"", screens[0]);
@@ -106,11 +108,11 @@ public class UserHomeTests
     {
         using var server = new TestServer();
         string calibrate = "click " + Rows + "CALIBRATE_EYE_TRACKER_CHECKLIST_ITEM/ActionButton\n";
-        string[] screens = Screens(server, Home("P-2001") + NewSession + Prepared + "gaze off\n" + calibrate + "wait 10\nshow\n"
-            + "call TobiiCalibrationManager.ExitCalibration\ngaze 0.5 0.5\n" + calibrate + "show\nkey Escape\nwait 0.5\nshow\n"
-            + "call TobiiCalibrationManager.ExitCalibration\n" + calibrate + "wait 10\nshow");
+        string[] screens = Screens(server, Home("P-2001") + NewSession + Prepared + "gaze off\n" + calibrate + "wait 1\nshow\n"
+            + "call TobiiCalibrationManager.ExitCalibration\ngaze 0.5 0.5\n" + calibrate + "wait 1.5\nshow\nkey Escape\nwait 0.5\nshow\n"
+            + "call TobiiCalibrationManager.ExitCalibration\n" + calibrate + "wait 11\nshow");
         Assert.Contains("m_resultText \"Calibration was unsuccessful!\"", screens[0]);
-        Assert.Contains("Calibration/m_calibrationRoot/calibrationDot at (-576.00, 324.00, 0.00)", screens[1]);
+        Assert.Contains("Calibration/m_calibrationRoot/calibrationDot at (0.00, 324.00, 0.00)", screens[1]);
         Assert.Contains("m_resultText \"Calibration was aborted!\"", screens[2]);
         Assert.Contains(Rows + "CALIBRATE_EYE_TRACKER_CHECKLIST_ITEM" + Done, screens[3]);
         Assert.Contains(Rows + "TEST_CALIBRATION_CHECKLIST_ITEM" + NotDone, screens[3]);
@@ -149,10 +151,10 @@ public class UserHomeTests
     {
         using var server = new TestServer();
         string popup = "Title \"EYE TRACKER NOT CONNECTED\"";
-        string calibrate = "click " + Rows + "CALIBRATE_EYE_TRACKER_CHECKLIST_ITEM/ActionButton\nshow\n";
+        string calibrate = "click " + Rows + "CALIBRATE_EYE_TRACKER_CHECKLIST_ITEM/ActionButton\nwait 0.2\nshow\n";
         string test = "click " + Rows + "READING_TEST_CHECKLIST_ITEM/ActionButton\nwait 0.2\nshow\n";
         string[] screens = Screens(server, Home("P-2001") + NewSession + Prepared + "tracker off\nwait 0.2\n" + calibrate + Ok + "tracker on\nwait 0.2\n" + calibrate
-            + "wait 10\ncall EyeTrackingUserHome.ForceTestCalibrationDone\ntracker off\nwait 0.2\n" + test + Ok + "tracker on\nwait 0.2\n" + test);
+            + "wait 11\ncall EyeTrackingUserHome.ForceTestCalibrationDone\ntracker off\nwait 0.2\n" + test + Ok + "tracker on\nwait 0.2\n" + test);
         Assert.Contains(popup, screens[0]);
         Assert.DoesNotContain("m_calibrationRoot", screens[0]);
         Assert.Contains("Calibration/m_calibrationRoot/calibrationDot", screens[1]);
@@ -171,10 +173,10 @@ public class UserHomeTests
     }
 
     [Fact]
-    public void ContinuedSessionTicksItsDoneRowsAndLeadsToItsNextTest()
+    public async Task ContinuedSessionTicksItsDoneRowsAndLeadsToItsNextTest()
     {
         using var server = new TestServer();
-        SessionWith(server, "Assessment_Reading", "Assessment_Reading2", "Assessment_Horizontal", "Assessment_Vertical");
+        await SessionWith(server, "Assessment_Reading", "Assessment_Reading2", "Assessment_Horizontal", "Assessment_Vertical");
         string[] screens = Screens(server, Home("P-2002") + "call EyeTrackingUserHome.TakeAssessment\nwait 0.5\nclick " + Entry + "/Status/OpenButton\nwait 1\n"
             + "call EyeTrackingUserHome.ForceCalibrationDone\ncall EyeTrackingUserHome.ForceTestCalibrationDone\nshow\n"
             + "click " + Rows + "CENTER_GAZE_TEST_CHECKLIST_ITEM/ActionButton\nwait 0.2\nshow");
