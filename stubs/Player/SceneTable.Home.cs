@@ -1,6 +1,5 @@
 // Stands in for the engine's scene files of the user home and the pre-assessment instructions:
 // the components they hold, how their panels nest and which start hidden.
-using System.Collections.Generic;
 using UnityEngine;
 
 public static partial class SceneTable
@@ -64,19 +63,9 @@ public static partial class SceneTable
         // The box's colours: right distance, slightly off, too close or too far.
         guide.positionHelperColours = new[] { Color.green, new Color(1f, 1f, 0f), Color.red };
 
-        // The ticks' colours: done (Secondary) and not done (Grey).
-        Resources.Load<ColourBank>("ColourBank").appColours.colourBankData = new List<ColourBank.ColourBankDataEntry>
-        {
-            new ColourBank.ColourBankDataEntry { colourType = ColourBank.ColourType.Secondary, colour = Color.green },
-            new ColourBank.ColourBankDataEntry { colourType = ColourBank.ColourType.Grey, colour = new Color(0.5f, 0.5f, 0.5f) },
-        };
         // Checklist rows: their parts exist before the code hides each row's children in turn.
         Shape("AssessmentChecklistItem", "TickArea/Tick", "TextArea/Text", "ActionButton");
     }
-
-    // Only what finding a participant by ID needs, until the search hub's own entry is in the table.
-    [Scene("EyeTrackingSearchHub")]
-    static void SearchHubScene() => Add<EyeTrackingSearchHub>("SearchHub");
 
     [Scene("PreAssessmentInstructions")]
     static void PreAssessmentInstructionsScene() => Add<PreAssessmentInstructions>("Instructions");

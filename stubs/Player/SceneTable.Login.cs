@@ -18,13 +18,4 @@ public static partial class SceneTable
             part.transform.SetParent(popup);
         Hide(search, "searchEyeTrackingAccountsPopup");
     }
-
-    // Minimal user home (issue 6 writes the real one): enough for its Start to show the chosen participant.
-    [Scene("EyeTrackingUserHome")]
-    static void UserHomeScene()
-    {
-        GameObject home = Object("UserHome", typeof(EyeTrackingUserHome), typeof(TobiiCalibrationManager), typeof(ViewAssessmentsManager), typeof(ViewAssessmentsResultsManager));
-        Hide(home.GetComponent<ViewAssessmentsManager>(), "viewAssessmentsManagerPopup");
-        Hide(home.GetComponent<ViewAssessmentsResultsManager>(), "viewAssessmentsResultsPopup");
-    }
 }
