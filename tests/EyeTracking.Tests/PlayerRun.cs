@@ -13,6 +13,7 @@ public sealed class TestServer : IDisposable
 {
     readonly WebApplication m_app;
     public readonly string Url;
+    public Store Store => m_app.Services.GetRequiredService<Store>();
 
     public TestServer(params string[] settings)
     {
