@@ -2,13 +2,14 @@ using System.Linq;
 using System.Text.Json;
 using Xunit;
 
-// The assessments, after a login, opened as their scenes (the user home's test row opens the same
-// scenes). Target k of a saccade test shows 457 + 61k frames after its scene opens; a gaze step comes
-// 12 frames after its target (a 0.23 s reaction as recorded).
+// The assessments, after a login and finding participant P-2001 by ID (the user home), opened as their
+// scenes as the user home's test row opens them. Target k of a saccade test shows 457 + 61k frames after
+// its scene opens; a gaze step comes 12 frames after its target (a 0.23 s reaction as recorded).
 public class AssessmentTests
 {
     const string Login = "wait 2\nset EyeTrackingLogin.emailField mentor@example.test\nset EyeTrackingLogin.passwordField Mentor#2026\n" +
-        "call EyeTrackingLogin.Login\nwait 2\n";
+        "call EyeTrackingLogin.Login\nwait 2\ncall EyeTrackingSearchHub.FindUserWithUserID\nwait 0.5\nset UserIDPopup.userIdField P-2001\n" +
+        "call UserIDPopup.ContinueProcess\nwait 2\n";
 
     // Practice: stare at the centre, left, right and centre targets; its finish text, then the test.
     const string PracticeInTime = "scene PracticeAssessment\nwait 14.2\ngaze 0.25 0.5\nwait 0.7\ngaze 0.75 0.5\nwait 0.7\ngaze 0.5 0.5\nwait 0.7\nshow\nwait 5.3333\n";
