@@ -90,6 +90,7 @@ namespace UnityEngine
                 if (starting.Length == 0) break;
                 foreach (var b in starting) if (!b.m_started) { b.m_started = true; Send(b, "Start"); }
             }
+            Point();
             foreach (string message in new[] { "Update", "LateUpdate" })
                 foreach (var b in s_behaviours.ToArray())
                     if (b.m_started && b.m_enabled && b.gameObject.m_live && !b.m_destroyed) Send(b, message);
@@ -106,6 +107,22 @@ namespace UnityEngine
             s_keysDown.Clear();
         }
 
+        // The pointer, as the engine's event system moves it: the last-made active object under the mouse
+        // that handles the pointer gets OnPointerEnter, and the one it leaves OnPointerExit.
+        static GameObject s_pointed;
+        static void Point()
+        {
+            Vector3 at = s_mainCamera != null ? s_mainCamera.ScreenToWorldPoint(MousePosition) : MousePosition;
+            GameObject pointed = s_objects.LastOrDefault(g => g.m_live && !g.m_destroyed && g.transform is RectTransform r
+                && g.GetComponents<EventSystems.IPointerEnterHandler>().Length > 0 && r.rect.Contains(at - r.position));
+            if (pointed == s_pointed) return;
+            if (s_pointed != null && !s_pointed.m_destroyed)
+                foreach (var h in s_pointed.GetComponents<EventSystems.IPointerExitHandler>()) h.OnPointerExit(new EventSystems.PointerEventData());
+            s_pointed = pointed;
+            if (pointed != null)
+                foreach (var h in pointed.GetComponents<EventSystems.IPointerEnterHandler>()) h.OnPointerEnter(new EventSystems.PointerEventData());
+        }
+
         // Destroys everything and sets time back to 0, for several sessions in one process.
         public static void Reset()
         {
@@ -114,7 +131,7 @@ namespace UnityEngine
             s_objects.Clear(); s_roots.Clear(); s_behaviours.Clear(); s_coroutines.Clear(); s_pendingDestroy.Clear();
             s_keysDown.Clear();
             lock (s_requests) s_requests.Clear();
-            s_frame = 0; s_time = 0; s_sceneName = ""; s_pendingScene = null; s_mainCamera = null; s_waking = null;
+            s_frame = 0; s_time = 0; s_sceneName = ""; s_pendingScene = null; s_mainCamera = null; s_waking = null; s_pointed = null;
             QuitRequested = false;
             MousePosition = Vector3.zero;
             TMPro.TMP_InputField.s_focused = null;

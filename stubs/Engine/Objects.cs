@@ -109,15 +109,18 @@ namespace UnityEngine
         }
 
         // On a placeholder a missing component is added, as the scene or prefab would have held it; not a
-        // LayoutElement, which the program reads only as a mark of a fixed layout row.
+        // LayoutElement, which the program reads only as a mark of a fixed layout row, and not a second
+        // control (button, toggle, field, scroll view) on an object that already is one.
         public T GetComponent<T>() => GetComponent(typeof(T)) is T t ? t : default;
         public Component GetComponent(Type type)
         {
             foreach (var c in m_components) if (type.IsInstanceOfType(c)) return c;
             if (!m_placeholder || m_destroyed || !typeof(Component).IsAssignableFrom(type) || type == typeof(UI.LayoutElement)) return null;
+            if (IsControl(type) && m_components.Any(c => IsControl(c.GetType()))) return null;
             Type add = type == typeof(Collider) ? typeof(BoxCollider) : type;
             return add.IsAbstract ? null : AddComponent(add);
         }
+        static bool IsControl(Type type) => typeof(UI.Selectable).IsAssignableFrom(type) || type == typeof(UI.ScrollRect);
         public bool TryGetComponent<T>(out T component)
         {
             component = m_components.OfType<T>().FirstOrDefault();

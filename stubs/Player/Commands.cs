@@ -109,6 +109,7 @@ public static class Commands
     public static string Show()
     {
         var text = new StringBuilder("-- " + SceneManager.GetActiveScene().name + "\n");
+        if (Cursor.texture != null) text.Append("cursor: " + Cursor.texture.name + "\n");
         foreach (GameObject g in EngineHost.RootObjects().SelectMany(Walk).Where(g => g.activeInHierarchy))
         {
             text.Append(Path(g));
@@ -126,6 +127,7 @@ public static class Commands
                 }
             }
             if (g.transform.localPosition != Vector3.zero) text.Append(" at " + g.transform.localPosition);
+            if (g.transform.localEulerAngles != Vector3.zero) text.Append(" turned " + g.transform.localEulerAngles);
             text.Append('\n');
         }
         return text.ToString();

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.UI;
 
 [AttributeUsage(AttributeTargets.Method)]
 public class SceneAttribute : Attribute
@@ -30,6 +31,7 @@ public static partial class SceneTable
         if (!s_scenes.TryGetValue(scene, out MethodInfo build))
             throw new ArgumentException("no scene " + scene);
         Set(Add<GameSystemHolder>("GameSystemHolder"), "m_gameSystemPrefab", Program.GameSystemPrefab);
+        Prefabs();
         // The colour bank prefab's palette, as far as the screens tell states apart by it: ticks are
         // done (Secondary) or not done (Grey).
         Resources.Load<ColourBank>("ColourBank").appColours.colourBankData = new List<ColourBank.ColourBankDataEntry>
@@ -77,8 +79,24 @@ public static partial class SceneTable
         }
     }
 
+    // The small components the prefabs carry: the loading popup's spinner, the hover cursor on popup buttons.
+    static void Prefabs()
+    {
+        Resources.Load<Transform>("LoadingPopup").Find("Spinner").GetComponent<RotateSpinner>();
+        foreach (string button in new[] { "ServerErrorPopup/RetryButton", "ServerErrorPopup/QuitButton", "GeneralPopup/OkButton", "UpdatePopup/UpdateButton", "UpdatePopup/DismissButton" })
+        {
+            Transform t = Resources.Load<Transform>(button.Split('/')[0]).Find("AlphaBackground").Find("Background").Find(button.Split('/')[1]);
+            t.GetComponent<Button>();
+            t.GetComponent<HoverPointer>();
+        }
+    }
+
     [Scene("EntryPoint")]
-    static void EntryPointScene() => Add<EntryPoint>("EntryPoint");
+    static void EntryPointScene()
+    {
+        Add<EntryPoint>("EntryPoint");
+        Object("Logo", typeof(Bob), typeof(Rotator));
+    }
 
 
     [Scene("HeadPoseTest")]

@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Microsoft.AspNetCore.Builder;
@@ -24,6 +26,16 @@ public sealed class TestServer : IDisposable
     }
 
     public void Dispose() => m_app.StopAsync().GetAwaiter().GetResult();
+
+    // A loopback address nothing answers on (yet).
+    public static string UnusedUrl()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return $"http://127.0.0.1:{port}/";
+    }
 }
 
 // The player as a user runs it: its own process, fed typed commands, with its own stored prefs.

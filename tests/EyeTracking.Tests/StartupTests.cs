@@ -1,5 +1,3 @@
-using System.Net;
-using System.Net.Sockets;
 using Xunit;
 
 public class StartupTests
@@ -27,11 +25,7 @@ public class StartupTests
     [Fact]
     public void WithNoServerItRetriesThenOffersRetryAndQuit()
     {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        string url = $"http://127.0.0.1:{port}/";
+        string url = TestServer.UnusedUrl();
 
         using var player = new PlayerRun().Start(url);
         player.Send("wait 2\nshow");
