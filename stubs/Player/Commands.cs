@@ -125,6 +125,7 @@ public static class Commands
                     case Line2D.Line2DRenderer l: text.Append(" [line " + l.points.Count + " points]"); break;
                 }
             }
+            if (g.transform.localPosition != Vector3.zero) text.Append(" at " + g.transform.localPosition);
             text.Append('\n');
         }
         return text.ToString();
