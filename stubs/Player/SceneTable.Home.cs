@@ -74,10 +74,6 @@ public static partial class SceneTable
         Shape("AssessmentChecklistItem", "TickArea/Tick", "TextArea/Text", "ActionButton");
     }
 
-    // Only what finding a participant by ID needs, until the search hub's own entry is in the table.
-    [Scene("EyeTrackingSearchHub")]
-    static void SearchHubScene() => Add<EyeTrackingSearchHub>("SearchHub");
-
     [Scene("PreAssessmentInstructions")]
     static void PreAssessmentInstructionsScene() => Add<PreAssessmentInstructions>("Instructions");
 }

@@ -1,4 +1,4 @@
-// Stands in for the engine's scene files of login, participant search and the minimal user home.
+// Stands in for the engine's scene files of login and participant search.
 using UnityEngine;
 
 public static partial class SceneTable
@@ -17,14 +17,5 @@ public static partial class SceneTable
             search.pageNumbersText, search.pageLeftButton, search.pageRightButton })
             part.transform.SetParent(popup);
         Hide(search, "searchEyeTrackingAccountsPopup");
-    }
-
-    // Minimal user home (issue 6 writes the real one): enough for its Start to show the chosen participant.
-    [Scene("EyeTrackingUserHome")]
-    static void UserHomeScene()
-    {
-        GameObject home = Object("UserHome", typeof(EyeTrackingUserHome), typeof(TobiiCalibrationManager), typeof(ViewAssessmentsManager), typeof(ViewAssessmentsResultsManager));
-        Hide(home.GetComponent<ViewAssessmentsManager>(), "viewAssessmentsManagerPopup");
-        Hide(home.GetComponent<ViewAssessmentsResultsManager>(), "viewAssessmentsResultsPopup");
     }
 }
