@@ -92,8 +92,9 @@ public static class Commands
     {
         GameObject target = EngineHost.RootObjects().SelectMany(Walk).FirstOrDefault(g => g.activeInHierarchy && Path(g) == path)
             ?? throw new ArgumentException("nothing active at " + path);
-        if (!target.TryGetComponent(out Button button)) throw new ArgumentException(path + " is not a button");
-        button.onClick.Invoke();
+        if (target.TryGetComponent(out Toggle toggle)) toggle.isOn = !toggle.isOn;
+        else if (!target.TryGetComponent(out Button button)) throw new ArgumentException(path + " is not a button or toggle");
+        else button.onClick.Invoke();
     }
 
     static System.Collections.Generic.IEnumerable<GameObject> Walk(GameObject g)

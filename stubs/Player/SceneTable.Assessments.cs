@@ -53,7 +53,9 @@ public static partial class SceneTable
 
     // The visual distractions: the entry whose ID the schedule in SmoothPursuitVisualDistractionVersions names,
     // its prefab animating the one sprite collection there is. A plain object: the manager fills its own lists.
-    static void VisualDistractions(Gameplay gameplay)
+    static void VisualDistractions(Gameplay gameplay) => gameplay.visualDistractionManager = DistractionManager();
+
+    static VisualDistractionManager DistractionManager()
     {
         Transform prefab = Resources.Load<Transform>("VisualDistractions/Distraction1");
         if (!prefab.TryGetComponent(out SpriteAnimate _))
@@ -64,7 +66,7 @@ public static partial class SceneTable
         {
             new VisualDistractionManager.VisualDistractionResourceInfo { id = "Distraction1", prefab = prefab, possibleColours = new[] { Color.red, Color.green, Color.blue } },
         };
-        gameplay.visualDistractionManager = manager;
+        return manager;
     }
 
     [Scene("PracticeAssessment")]
@@ -133,5 +135,6 @@ public static partial class SceneTable
             lastWord.GetComponent<BoxCollider>().size = new Vector3(160f, 80f, 10f);
         }
         Put(reading, "lastWordCollidersParent", lastWords);
+        ReadingPlayback(reading);
     }
 }
