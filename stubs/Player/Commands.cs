@@ -88,9 +88,12 @@ public static class Commands
         else throw new ArgumentException(target + " is not an input field, toggle or dropdown");
     }
 
+    // "path #N" is the N-th of several objects at that path (rows of a list), in the order show prints them.
     static void Click(string path)
     {
-        GameObject target = EngineHost.RootObjects().SelectMany(Walk).FirstOrDefault(g => g.activeInHierarchy && Path(g) == path)
+        int hash = path.LastIndexOf(" #"), n = 1;
+        if (hash > 0 && int.TryParse(path.Substring(hash + 2), out n)) path = path.Substring(0, hash);
+        GameObject target = EngineHost.RootObjects().SelectMany(Walk).Where(g => g.activeInHierarchy && Path(g) == path).Skip(Math.Max(n, 1) - 1).FirstOrDefault()
             ?? throw new ArgumentException("nothing active at " + path);
         if (target.TryGetComponent(out Toggle toggle)) toggle.isOn = !toggle.isOn;
         else if (!target.TryGetComponent(out Button button)) throw new ArgumentException(path + " is not a button or toggle");

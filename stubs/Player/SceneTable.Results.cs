@@ -72,12 +72,13 @@ public static partial class SceneTable
     [Scene("GazeStimulusPlayback")]
     static void GazeStimulusPlaybackScene()
     {
+        // The distraction manager first: its Start makes its list of active distractions before the playback's Start clears it.
+        DistractionManager();
         var playback = Add<GazeStimulusPlayback>("GazeStimulusPlayback");
         Put(playback, "stimulusTargetPrefab", Resources.Load<Transform>("Targets/Target"));
         PlaybackControls(playback);
         Object("PerformanceTracking", typeof(PerformanceTracking), typeof(PerformanceRecorder), typeof(PerformanceStats));
         Object("PerformanceDisplay", typeof(PerformanceDisplay)).SetActive(false);
-        DistractionManager();
     }
 
     // The reading scene's playback part: its traces, spotlights and controls live under the playback UI root.
