@@ -26,6 +26,7 @@ public static partial class SceneTable
     {
         var display = Add<PerformanceDisplay>("PerformanceDisplay");
         Transform graph = Get<Transform>(display, "m_graphRoot"), root = Get<Transform>(display, "m_root");
+        // The viewer tells the graph page from the others by this object being shown.
         graph.name = "Overall Graph";
         root.SetParent(graph);
         foreach (string f in new[] { "m_trackerLine", "m_trackerLineLeft", "m_trackerLineRight", "m_targetLine", "m_axis1", "m_axis2",
