@@ -1,4 +1,4 @@
-// Stands in for the engine's scene files of login, participant search and the minimal user home.
+// Stands in for the engine's scene files of login and participant search.
 using UnityEngine;
 
 public static partial class SceneTable
