@@ -1,37 +1,52 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
 using Xunit;
+using static UserHomeSteps;
 
-// The assessments, after a login and finding participant P-2001 by ID (the user home), opened as their
-// scenes as the user home's test row opens them. Target k of a saccade test shows 457 + 61k frames after
-// its scene opens; a gaze step comes 12 frames after its target (a 0.23 s reaction as recorded).
+// The assessments the user's way: login, participant P-2001 (over 12: the oldest age band) found by ID, a new session of an
+// assessment type with its setup steps forced (development build), then the checklist's test row, which
+// starts the session's next test. Target k of a saccade test shows 457 + 61k frames after its scene opens;
+// a gaze step comes 12 frames after its target (a 0.23 s reaction as recorded).
 public class AssessmentTests
 {
-    const string Login = "wait 2\nset EyeTrackingLogin.emailField mentor@example.test\nset EyeTrackingLogin.passwordField Mentor#2026\n" +
-        "call EyeTrackingLogin.Login\nwait 2\ncall EyeTrackingSearchHub.FindUserWithUserID\nwait 0.5\nset UserIDPopup.userIdField P-2001\n" +
-        "call UserIDPopup.ContinueProcess\nwait 2\n";
+    // Assessment types, by their place in the new session's type dropdown.
+    const int Standard = 1, SmoothPursuit = 4, Sport = 6;
+    const string Ready = Prepared + "call EyeTrackingUserHome.ForceCalibrationDone\ncall EyeTrackingUserHome.ForceTestCalibrationDone\n";
 
     // Practice: stare at the centre, left, right and centre targets; its finish text, then the test.
-    const string PracticeInTime = "scene PracticeAssessment\nwait 14.2\ngaze 0.25 0.5\nwait 0.7\ngaze 0.75 0.5\nwait 0.7\ngaze 0.5 0.5\nwait 0.7\nshow\nwait 5.3333\n";
+    const string PracticeInTime = "gaze 0.5 0.5\nwait 14.2\ngaze 0.25 0.5\nwait 0.7\ngaze 0.75 0.5\nwait 0.7\ngaze 0.5 0.5\nwait 0.7\nshow\nwait 5.3333\n";
 
     // Nine targets: centre, then the two sides in turn; the second reaction slow, the third landing past
-    // its target and the fourth short of it (each then corrected), the rest on time.
+    // its target and the fourth short of it (each then corrected), the rest on time. Then back home.
     static string Saccades(string a, string b, string past, string shortOf) =>
         $"wait 7.8\nshow\nwait 1.0333\ngaze {a}\nwait 1.2167\ngaze {b}\nwait 0.8167\ngaze {past}\nwait 0.4\ngaze {a}\nwait 0.6167\ngaze {shortOf}\nwait 0.4\ngaze {b}\n" +
-        $"wait 0.6167\ngaze {a}\nwait 1.0167\ngaze {b}\nwait 1.0167\ngaze {a}\nwait 1.0167\ngaze {b}\nwait 4\nshow\n";
+        $"wait 0.6167\ngaze {a}\nwait 1.0167\ngaze {b}\nwait 1.0167\ngaze {a}\nwait 1.0167\ngaze {b}\nwait 7.5\nshow\n";
 
-    static string Run(TestServer server, string commands) => new PlayerRun().Run(server.Url, Login + commands, "--scene", "EyeTrackingLogin");
+    static string Row(string test) => "click " + Rows + test + "_CHECKLIST_ITEM/ActionButton\n";
 
-    static Assessment Uploaded(TestServer server, string prefix)
+    static string[] Run(TestServer server, int type, string commands) => Screens(server, Home("P-2001") + NewSession(type) + Ready + commands);
+
+    // The uploads of the session the user home opened, oldest first: their stored test types, then each by its type.
+    static Dictionary<string, Assessment> Uploads(TestServer server, params string[] testTypes)
     {
-        lock (server.Store) return server.Store.Assessments.Values.Single(a => a.RawName != null && a.RawName.StartsWith("Graph-" + prefix + "-"));
+        lock (server.Store)
+        {
+            List<Assessment> uploads = server.Store.Tests(server.Store.Sessions.Single());
+            Assert.Equal(testTypes, uploads.Select(a => a.TestType));
+            Assert.All(uploads, a => Assert.Equal("P-2001", a.UserID));
+            return uploads.ToDictionary(a => a.TestType);
+        }
     }
 
     static JsonElement File(Assessment a, string name) => JsonDocument.Parse(a.Files[name]).RootElement;
 
-    static void AssertSaccadeReport(Assessment a)
+    static JsonElement Report(Assessment a) => File(a, a.ReportName);
+
+    static void AssertSaccadeReport(Assessment a, string prefix)
     {
-        JsonElement stats = File(a, a.ReportName).GetProperty("m_combinedStats");
+        Assert.Equal("Report-" + prefix + "-" + a.Guid + ".json", a.ReportName);
+        JsonElement stats = Report(a).GetProperty("m_combinedStats");
         Assert.Equal(9, stats.GetProperty("m_totalNumberOfTargets").GetInt32());
         Assert.Equal(1, stats.GetProperty("m_numSlowReactions").GetInt32());
         Assert.Equal(1, stats.GetProperty("m_numOvershoots").GetInt32());
@@ -43,102 +58,107 @@ public class AssessmentTests
     }
 
     [Fact]
-    public void PracticeInTimeLeadsToTheVerticalTest()
+    public void PracticeInTimeLeadsToTheHorizontalTest()
     {
         using var server = new TestServer();
-        // What the user home's test row sets before it opens the practice.
-        string screen = Run(server, "call GameSystem.set_SceneFollowingPractice Assessment_Vertical\n" + PracticeInTime + "show\n" +
-            Saccades("0.5 0.75", "0.5 0.25", "0.5 0.85", "0.5 0.4"));
-        Assert.Contains("PracticeMode/m_practiceFinishTextRoot", screen);
-        Assert.Contains("-- Assessment_Vertical\n", screen);
-        Assessment vertical = Uploaded(server, "Y");
-        Assert.Equal("Assessment_Vertical", vertical.TestType);
-        AssertSaccadeReport(vertical);
+        string[] screens = Run(server, Sport, Row("HORIZONTAL_TEST") + PracticeInTime + "show\n");
+        Assert.StartsWith("PracticeAssessment", screens[0]);
+        Assert.Contains("PracticeMode/m_practiceFinishTextRoot", screens[0]);
+        Assert.StartsWith("Assessment_Horizontal\n", screens[1]);
     }
 
     [Fact]
     public void PracticeTooSlowGoesBackToTheUserHome()
     {
         using var server = new TestServer();
-        string screen = Run(server, "call GameSystem.set_SceneFollowingPractice Assessment_Horizontal\nscene PracticeAssessment\ngaze 0.5 0.05\nwait 28\nshow\nwait 6\nshow\n");
-        Assert.Contains("PracticeMode/m_practiceTooSlowTextRoot", screen);
-        Assert.Contains("-- EyeTrackingUserHome\n", screen);
-        Assert.DoesNotContain("-- Assessment_Horizontal", screen);
+        string[] screens = Run(server, Sport, Row("HORIZONTAL_TEST") + "gaze 0.5 0.05\nwait 28\nshow\nwait 6\nshow\n");
+        Assert.Contains("PracticeMode/m_practiceTooSlowTextRoot", screens[0]);
+        Assert.StartsWith("EyeTrackingUserHome", screens[1]);
+        Assert.Contains(Rows + "HORIZONTAL_TEST_CHECKLIST_ITEM" + NotDone, screens[1]);
+        lock (server.Store) Assert.Empty(server.Store.Assessments);
     }
 
     [Fact]
-    public void HorizontalSaccadesAreAnalysedAndUploaded()
+    public void HorizontalThenVerticalSaccadesAreAnalysedAndUploaded()
     {
         using var server = new TestServer();
-        string screen = Run(server, "scene Assessment_Horizontal\n" + Saccades("0.25 0.5", "0.75 0.5", "0.15 0.5", "0.6 0.5"));
-        Assert.Contains("Gameplay Canvas/Target(Clone)", screen);
-        Assessment horizontal = Uploaded(server, "X");
-        Assert.Equal("Report-X-" + horizontal.Guid + ".json", horizontal.ReportName);
-        AssertSaccadeReport(horizontal);
+        string[] screens = Run(server, Sport, Row("HORIZONTAL_TEST") + PracticeInTime + Saccades("0.25 0.5", "0.75 0.5", "0.15 0.5", "0.6 0.5")
+            + Row("VERTICAL_TEST") + PracticeInTime + Saccades("0.5 0.75", "0.5 0.25", "0.5 0.85", "0.5 0.4"));
+        Assert.StartsWith("Assessment_Horizontal", screens[1]);
+        Assert.Contains("Gameplay Canvas/Target(Clone)", screens[1]);
+        Assert.Contains(Rows + "HORIZONTAL_TEST_CHECKLIST_ITEM" + Done, screens[2]);
+        Assert.StartsWith("Assessment_Vertical", screens[4]);
+        Assert.Contains(Rows + "VERTICAL_TEST_CHECKLIST_ITEM" + Done, screens[5]);
+        var uploads = Uploads(server, "Assessment_Horizontal", "Assessment_Vertical");
+        AssertSaccadeReport(uploads["Assessment_Horizontal"], "X");
+        AssertSaccadeReport(uploads["Assessment_Vertical"], "Y");
     }
 
     [Fact]
     public void CentreGazeReportsTheDistanceFromTheCentre()
     {
         using var server = new TestServer();
-        Run(server, "scene Assessment_Centre\nwait 7.6\ngaze 0.55 0.5\nwait 5\ngaze 0.5 0.6\nwait 9\n");
-        Assessment centre = Uploaded(server, "Center");
-        JsonElement stats = File(centre, centre.ReportName).GetProperty("m_combinedStats");
+        // The sport session's saccade tests come first.
+        string saccades = PracticeInTime + "wait 24\n";
+        string[] screens = Run(server, Sport, Row("HORIZONTAL_TEST") + saccades + Row("VERTICAL_TEST") + saccades
+            + Row("CENTER_GAZE_TEST") + "wait 7.6\ngaze 0.55 0.5\nwait 5\ngaze 0.5 0.6\nwait 12\nshow\n");
+        Assert.Contains(Rows + "CENTER_GAZE_TEST_CHECKLIST_ITEM" + Done, screens[^1]);
+        JsonElement stats = Report(Uploads(server, "Assessment_Horizontal", "Assessment_Vertical", "Assessment_Center")["Assessment_Center"]).GetProperty("m_combinedStats");
         Assert.Equal(0.15, stats.GetProperty("m_meanDistanceFromCentre").GetDouble(), 2);
         Assert.Equal(0.05, stats.GetProperty("m_standardDeviation").GetDouble(), 2);
     }
 
-    [Theory]
-    [InlineData("Assessment_Smooth_Pursuit", "SmoothPursuit")]
-    [InlineData("Assessment_Smooth_Pursuit_Auditory", "SmoothPursuitAuditory")]
-    [InlineData("Assessment_Smooth_Pursuit_Visual", "SmoothPursuitVisual")]
-    [InlineData("Assessment_Smooth_Pursuit_Auditory_Visual", "SmoothPursuitAuditoryVisual")]
-    public void SmoothPursuitRecordsAndUploadsItsReport(string scene, string prefix)
+    [Fact]
+    public void SmoothPursuitPlainAuditoryVisualAndBothRecordAndUploadTheirReports()
     {
         using var server = new TestServer();
-        string screen = Run(server, $"scene {scene}\nwait 25\nshow\nwait 33\nshow\nwait 10\n");
-        bool visual = scene.EndsWith("Visual"), auditory = scene.Contains("Auditory");
-        string[] shows = screen.Split("-- " + scene + "\n");
-        Assert.Equal(visual, shows[1].Contains("VisualDistractions/VisualDistraction-Distraction1"));
-        Assert.DoesNotContain("VisualDistraction-", shows[2]);
-        Assessment test = Uploaded(server, prefix);
-        JsonElement raw = File(test, test.RawName);
-        Assert.Equal(visual ? "v1.02" : "", raw.GetProperty("m_visualDistractionsVersion").GetString());
-        Assert.Equal(auditory, raw.GetProperty("m_smoothPursuitAudioDistractionClip").GetString() != "");
-        // The gaze stays at the centre while the target sweeps from side to side.
-        double mean = File(test, test.ReportName).GetProperty("m_combinedStats").GetProperty("m_meanDistanceFromStimuli").GetDouble();
-        Assert.InRange(mean, 0.25, 0.3);
+        string[] tests = { "Assessment_Smooth_Pursuit", "Assessment_Smooth_Pursuit_Auditory", "Assessment_Smooth_Pursuit_Visual", "Assessment_Smooth_Pursuit_Auditory_Visual" };
+        string[] rows = { "SMOOTH_PURSUIT_TEST", "SMOOTH_PURSUIT_AUDITORY_TEST", "SMOOTH_PURSUIT_VISUAL_TEST", "SMOOTH_PURSUIT_AUDITORY_VISUAL_TEST" };
+        string[] screens = Run(server, SmoothPursuit, string.Concat(rows.Select(r => Row(r) + "wait 25\nshow\nwait 33\nshow\nwait 12\n")) + "show\n");
+        var uploads = Uploads(server, tests);
+        for (int i = 0; i < tests.Length; i++)
+        {
+            bool visual = tests[i].EndsWith("Visual"), auditory = tests[i].Contains("Auditory");
+            Assert.StartsWith(tests[i] + "\n", screens[2 * i]);
+            Assert.Equal(visual, screens[2 * i].Contains("VisualDistractions/VisualDistraction-Distraction1"));
+            Assert.DoesNotContain("VisualDistraction-", screens[2 * i + 1]);
+            JsonElement raw = File(uploads[tests[i]], uploads[tests[i]].RawName);
+            Assert.Equal(visual ? "v1.02" : "", raw.GetProperty("m_visualDistractionsVersion").GetString());
+            Assert.Equal(auditory, raw.GetProperty("m_smoothPursuitAudioDistractionClip").GetString() != "");
+            // The gaze stays at the centre while the target sweeps from side to side.
+            double mean = Report(uploads[tests[i]]).GetProperty("m_combinedStats").GetProperty("m_meanDistanceFromStimuli").GetDouble();
+            Assert.InRange(mean, 0.25, 0.3);
+            Assert.Contains(Rows + rows[i] + "_CHECKLIST_ITEM" + Done, screens[^1]);
+        }
     }
 
     [Fact]
     public void ReadingShowsThePassageForTheAgeAndRecordsTheReadingTime()
     {
         using var server = new TestServer();
-        // What the user home sets from the participant's date of birth.
-        string screen = Run(server, "call GameSystem.set_UserAge 11\nscene Assessment_Reading\nwait 1.5\nkey Space\nwait 0.5\nshow\n" +
+        string[] screens = Run(server, Standard, Row("READING_TEST") + "wait 1.5\nkey Space\nwait 0.5\nshow\n" +
             "gaze 0.25 0.25\nwait 1.7\nshow\ngaze 0.3 0.4\nwait 3\ngaze 0.6 0.6\nwait 2\ngaze 0.75 0.75\nwait 1\nkey Space\nwait 1\n" +
             "gaze 0.25 0.25\nwait 1.7\nshow\ngaze 0.75 0.75\nwait 3\nkey Space\nwait 4\nshow\n");
-        Assert.Contains("StartButton/Progress", screen);
-        Assert.Contains("ReadingGameplay/m_readingText \"Every summer the lake", screen);
-        Assert.Contains("ReadingGameplay/m_readingText \"The old lighthouse", screen);
-        Assert.Contains("-- EyeTrackingUserHome\n", screen);
-        JsonElement[] reports;
-        lock (server.Store)
-            reports = server.Store.Assessments.Values.Where(a => a.ReportName != null).Select(a => File(a, a.ReportName))
-                .OrderBy(r => r.GetProperty("m_currentReadingRoundIndex").GetInt32()).ToArray();
-        Assert.Equal(new[] { 0, 1 }, reports.Select(r => r.GetProperty("m_currentReadingRoundIndex").GetInt32()));
-        Assert.StartsWith("Every summer the lake", reports[0].GetProperty("m_readingPassage").GetString());
-        Assert.InRange(reports[0].GetProperty("m_readingTime").GetDouble(), 6.0, 6.3);
-        Assert.StartsWith("The old lighthouse", reports[1].GetProperty("m_readingPassage").GetString());
-        Assert.InRange(reports[1].GetProperty("m_readingTime").GetDouble(), 3.0, 3.3);
+        Assert.Contains("StartButton/Progress", screens[0]);
+        Assert.Contains("ReadingGameplay/m_readingText \"Bridges carry roads", screens[1]);
+        Assert.Contains("ReadingGameplay/m_readingText \"Long before maps", screens[2]);
+        Assert.StartsWith("EyeTrackingUserHome", screens[3]);
+        Assert.Contains(Rows + "READING_TEST_CHECKLIST_ITEM" + Done, screens[3]);
+        var uploads = Uploads(server, "Assessment_Reading", "Assessment_Reading_2");
+        JsonElement first = Report(uploads["Assessment_Reading"]), second = Report(uploads["Assessment_Reading_2"]);
+        Assert.StartsWith("Bridges carry roads", first.GetProperty("m_readingPassage").GetString());
+        Assert.InRange(first.GetProperty("m_readingTime").GetDouble(), 6.0, 6.3);
+        Assert.StartsWith("Long before maps", second.GetProperty("m_readingPassage").GetString());
+        Assert.InRange(second.GetProperty("m_readingTime").GetDouble(), 3.0, 3.3);
     }
 
     [Fact]
     public void EscapeQuitsATestBackToTheUserHome()
     {
         using var server = new TestServer();
-        string screen = Run(server, "scene Assessment_Centre\nwait 9\nkey Escape\nwait 1\nshow\n");
-        Assert.Contains("-- EyeTrackingUserHome\n", screen);
+        string[] screens = Run(server, SmoothPursuit, Row("SMOOTH_PURSUIT_TEST") + "wait 9\nkey Escape\nwait 1\nshow\n");
+        Assert.StartsWith("EyeTrackingUserHome", screens[0]);
+        Assert.Contains(Rows + "SMOOTH_PURSUIT_TEST_CHECKLIST_ITEM" + NotDone, screens[0]);
         lock (server.Store) Assert.Empty(server.Store.Assessments);
     }
 
@@ -146,10 +166,10 @@ public class AssessmentTests
     public void UnpluggedTrackerDuringATestSaysNotConnected()
     {
         using var server = new TestServer();
-        string screen = Run(server, "scene Assessment_Horizontal\nwait 9\ntracker off\nwait 1\nshow\n" +
-            "click GeneralPopup(Clone)/AlphaBackground/Background/OkButton\nwait 1\nshow\n");
-        Assert.Contains("Title \"EYE TRACKER NOT CONNECTED\"", screen);
-        Assert.Contains("-- EyeTrackingUserHome\n", screen);
+        string[] screens = Run(server, Sport, Row("HORIZONTAL_TEST") + PracticeInTime + "wait 4\ntracker off\nwait 1\nshow\n" + Ok + "wait 1\nshow\n");
+        Assert.StartsWith("Assessment_Horizontal", screens[1]);
+        Assert.Contains("Title \"EYE TRACKER NOT CONNECTED\"", screens[1]);
+        Assert.StartsWith("EyeTrackingUserHome", screens[2]);
         lock (server.Store) Assert.Empty(server.Store.Assessments);
     }
 }

@@ -1,31 +1,13 @@
 using System.Collections.Generic;
 using System.Net.Http;
 using System.Text.Json;
-using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
+using static UserHomeSteps;
 
 public class UserHomeTests
 {
-    const string Rows = "UserHome/fullMenuRoot/assessmentSession/assessmentChecklistContainer/";
     const string Entry = "UserHome/fullMenuRoot/ViewAssessments/viewAssessmentsManagerPopup/assessmentsInfoContainer/AssessmentEntry";
-    const string Ok = "click GeneralPopup(Clone)/AlphaBackground/Background/OkButton\n";
-    const string Done = "/TickArea/Tick [colour RGBA(0.000, 1.000, 0.000, 1.000)]";
-    const string NotDone = "/TickArea/Tick [colour RGBA(0.500, 0.500, 0.500, 1.000)]";
-    const string NewSession = "call EyeTrackingUserHome.TakeAssessment\nwait 0.5\ncall ViewAssessmentsManager.StartNewSessionForUser\nwait 0.5\n"
-        + "set ViewAssessmentsManager.typeSelectorDropdown 1\ncall ViewAssessmentsManager.StartNewSessionWithAssessmentType\nwait 1\n";
-    // The development build's force button for the instructions.
-    const string Prepared = "call EyeTrackingUserHome.ForceInstructionsDone\nwait 0.5\n";
-
-    // Login, then the participant found by ID: the user home.
-    static string Home(string participant, string email = "mentor@example.test", string password = "Mentor#2026") =>
-        $"wait 1\nset EyeTrackingLogin.emailField {email}\nset EyeTrackingLogin.passwordField {password}\ncall EyeTrackingLogin.Login\nwait 1\n" + Find(participant);
-
-    static string Find(string participant) =>
-        $"call EyeTrackingSearchHub.FindUserWithUserID\nwait 0.5\nset UserIDPopup.userIdField {participant}\ncall UserIDPopup.ContinueProcess\nwait 1\n";
-
-    static string[] Screens(TestServer server, string commands) =>
-        Regex.Split(new PlayerRun().Run(server.Url, commands, "--development", "--scene", "EyeTrackingLogin"), "^-- ", RegexOptions.Multiline)[1..];
 
     static async Task<string> Post(TestServer server, string endpoint, Dictionary<string, string> fields)
     {
@@ -96,7 +78,7 @@ public class UserHomeTests
     public void InstructionsOfANewSessionPlayThenShowDone()
     {
         using var server = new TestServer();
-        string[] screens = Screens(server, Home("P-2001") + NewSession + "click " + Rows + "INSTRUCTIONS_CHECKLIST_ITEM/ActionButton\nwait 0.5\nshow\nwait 4\nshow");
+        string[] screens = Screens(server, Home("P-2001") + NewSession() + "click " + Rows + "INSTRUCTIONS_CHECKLIST_ITEM/ActionButton\nwait 0.5\nshow\nwait 4\nshow");
         Assert.StartsWith("PreAssessmentInstructions", screens[0]);
         Assert.StartsWith("EyeTrackingUserHome", screens[1]);
         Assert.Contains(Rows + "INSTRUCTIONS_CHECKLIST_ITEM" + Done, screens[1]);
@@ -108,7 +90,7 @@ public class UserHomeTests
     {
         using var server = new TestServer();
         string calibrate = "click " + Rows + "CALIBRATE_EYE_TRACKER_CHECKLIST_ITEM/ActionButton\n";
-        string[] screens = Screens(server, Home("P-2001") + NewSession + Prepared + "gaze off\n" + calibrate + "wait 1\nshow\n"
+        string[] screens = Screens(server, Home("P-2001") + NewSession() + Prepared + "gaze off\n" + calibrate + "wait 1\nshow\n"
             + "call TobiiCalibrationManager.ExitCalibration\ngaze 0.5 0.5\n" + calibrate + "wait 1.5\nshow\nkey Escape\nwait 0.5\nshow\n"
             + "call TobiiCalibrationManager.ExitCalibration\n" + calibrate + "wait 20\nshow");
         Assert.Contains("m_resultText \"Calibration was unsuccessful!\"", screens[0]);
@@ -122,7 +104,7 @@ public class UserHomeTests
     public void TestEyeTrackingDotsFollowTheGazeAndLeavingTicksTheRow()
     {
         using var server = new TestServer();
-        string[] screens = Screens(server, Home("P-2001") + NewSession + Prepared + "call EyeTrackingUserHome.ForceCalibrationDone\n"
+        string[] screens = Screens(server, Home("P-2001") + NewSession() + Prepared + "call EyeTrackingUserHome.ForceCalibrationDone\n"
             + "click " + Rows + "TEST_CALIBRATION_CHECKLIST_ITEM/ActionButton\ngaze 0.75 0.25\nwait 0.2\nshow\ngaze 0.1 0.9\nwait 0.2\nshow\n"
             + "call EyeTrackingUserHome.ExitTestEyeTracker\nwait 0.2\nshow");
         Assert.Contains("UserHome/testEyeTracking/TestTobiiGaze/m_gazePoints[0] at (480.00, 270.00, 0.00)", screens[0]);
@@ -136,7 +118,7 @@ public class UserHomeTests
     public void PositionGuidePromptFollowsTheHeadAndSaysWhenNoEyeIsSeen()
     {
         using var server = new TestServer();
-        string[] screens = Screens(server, Home("P-2001") + NewSession + Prepared + "call EyeTrackingUserHome.ForceCalibrationDone\n"
+        string[] screens = Screens(server, Home("P-2001") + NewSession() + Prepared + "call EyeTrackingUserHome.ForceCalibrationDone\n"
             + "click " + Rows + "TEST_CALIBRATION_CHECKLIST_ITEM/ActionButton\nhead 0.5 0.5 0.1\nwait 0.2\nshow\nhead 0.5 0.5 0.5\nwait 0.2\nshow\n"
             + "head 0.5 0.5 0.9\nwait 0.2\nshow\ngaze off\nwait 2.5\nshow");
         Assert.Contains("promptText \"You are too close", screens[0]);
@@ -153,7 +135,7 @@ public class UserHomeTests
         string popup = "Title \"EYE TRACKER NOT CONNECTED\"";
         string calibrate = "click " + Rows + "CALIBRATE_EYE_TRACKER_CHECKLIST_ITEM/ActionButton\nwait 0.2\nshow\n";
         string test = "click " + Rows + "READING_TEST_CHECKLIST_ITEM/ActionButton\nwait 0.2\nshow\n";
-        string[] screens = Screens(server, Home("P-2001") + NewSession + Prepared + "tracker off\nwait 0.2\n" + calibrate + Ok + "tracker on\nwait 0.2\n" + calibrate
+        string[] screens = Screens(server, Home("P-2001") + NewSession() + Prepared + "tracker off\nwait 0.2\n" + calibrate + Ok + "tracker on\nwait 0.2\n" + calibrate
             + "wait 11\ncall EyeTrackingUserHome.ForceTestCalibrationDone\ntracker off\nwait 0.2\n" + test + Ok + "tracker on\nwait 0.2\n" + test);
         Assert.Contains(popup, screens[0]);
         Assert.DoesNotContain("m_calibrationRoot", screens[0]);
