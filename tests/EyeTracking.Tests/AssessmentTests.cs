@@ -6,24 +6,13 @@ using static UserHomeSteps;
 
 // The assessments the user's way: login, participant P-2001 (over 12: the oldest age band) found by ID, a new session of an
 // assessment type with its setup steps forced (development build), then the checklist's test row, which
-// starts the session's next test. Target k of a saccade test shows 457 + 61k frames after its scene opens;
-// a gaze step comes 12 frames after its target (a 0.23 s reaction as recorded).
+// starts the session's next test.
 public class AssessmentTests
 {
     // Assessment types, by their place in the new session's type dropdown.
     const int Standard = 1, SmoothPursuit = 4, Sport = 6;
-    const string Ready = Prepared + "call EyeTrackingUserHome.ForceCalibrationDone\ncall EyeTrackingUserHome.ForceTestCalibrationDone\n";
-
-    // Practice: stare at the centre, left, right and centre targets; its finish text, then the test.
-    const string PracticeInTime = "gaze 0.5 0.5\nwait 14.2\ngaze 0.25 0.5\nwait 0.7\ngaze 0.75 0.5\nwait 0.7\ngaze 0.5 0.5\nwait 0.7\nshow\nwait 5.3333\n";
-
-    // Nine targets: centre, then the two sides in turn; the second reaction slow, the third landing past
-    // its target and the fourth short of it (each then corrected), the rest on time. Then back home.
-    static string Saccades(string a, string b, string past, string shortOf) =>
-        $"wait 7.8\nshow\nwait 1.0333\ngaze {a}\nwait 1.2167\ngaze {b}\nwait 0.8167\ngaze {past}\nwait 0.4\ngaze {a}\nwait 0.6167\ngaze {shortOf}\nwait 0.4\ngaze {b}\n" +
-        $"wait 0.6167\ngaze {a}\nwait 1.0167\ngaze {b}\nwait 1.0167\ngaze {a}\nwait 1.0167\ngaze {b}\nwait 7.5\nshow\n";
-
-    static string Row(string test) => "click " + Rows + test + "_CHECKLIST_ITEM/ActionButton\n";
+    // The practice in time, its finish text shown.
+    static readonly string PracticeInTime = Practice(show: true);
 
     static string[] Run(TestServer server, int type, string commands) => Screens(server, Home("P-2001") + NewSession(type) + Ready + commands);
 
@@ -82,8 +71,8 @@ public class AssessmentTests
     public void HorizontalThenVerticalSaccadesAreAnalysedAndUploaded()
     {
         using var server = new TestServer();
-        string[] screens = Run(server, Sport, Row("HORIZONTAL_TEST") + PracticeInTime + Saccades("0.25 0.5", "0.75 0.5", "0.15 0.5", "0.6 0.5")
-            + Row("VERTICAL_TEST") + PracticeInTime + Saccades("0.5 0.75", "0.5 0.25", "0.5 0.85", "0.5 0.4"));
+        string[] screens = Run(server, Sport, Row("HORIZONTAL_TEST") + PracticeInTime + HorizontalSaccades(show: true) + "wait 7.5\nshow\n"
+            + Row("VERTICAL_TEST") + PracticeInTime + VerticalSaccades(show: true) + "wait 7.5\nshow\n");
         Assert.StartsWith("Assessment_Horizontal", screens[1]);
         Assert.Contains("Gameplay Canvas/Target(Clone)", screens[1]);
         Assert.Contains(Rows + "HORIZONTAL_TEST_CHECKLIST_ITEM" + Done, screens[2]);
@@ -101,7 +90,7 @@ public class AssessmentTests
         // The sport session's saccade tests come first.
         string saccades = PracticeInTime + "wait 24\n";
         string[] screens = Run(server, Sport, Row("HORIZONTAL_TEST") + saccades + Row("VERTICAL_TEST") + saccades
-            + Row("CENTER_GAZE_TEST") + "wait 7.6\ngaze 0.55 0.5\nwait 5\ngaze 0.5 0.6\nwait 12\nshow\n");
+            + Row("CENTER_GAZE_TEST") + CentreGaze + "wait 12\nshow\n");
         Assert.Contains(Rows + "CENTER_GAZE_TEST_CHECKLIST_ITEM" + Done, screens[^1]);
         JsonElement stats = Report(Uploads(server, "Assessment_Horizontal", "Assessment_Vertical", "Assessment_Center")["Assessment_Center"]).GetProperty("m_combinedStats");
         Assert.Equal(0.15, stats.GetProperty("m_meanDistanceFromCentre").GetDouble(), 2);
@@ -136,8 +125,7 @@ public class AssessmentTests
     public void ReadingShowsThePassageForTheAgeAndRecordsTheReadingTime()
     {
         using var server = new TestServer();
-        string[] screens = Run(server, Standard, Row("READING_TEST") + "wait 1.5\nkey Space\nwait 0.5\nshow\n" +
-            "gaze 0.25 0.25\nwait 1.7\nshow\ngaze 0.3 0.4\nwait 3\ngaze 0.6 0.6\nwait 2\ngaze 0.75 0.75\nwait 1\nkey Space\nwait 1\n" +
+        string[] screens = Run(server, Standard, Row("READING_TEST") + FirstPassage(show: true) +
             "gaze 0.25 0.25\nwait 1.7\nshow\ngaze 0.75 0.75\nwait 3\nkey Space\nwait 4\nshow\n");
         Assert.Contains("StartButton/Progress", screens[0]);
         Assert.Contains("ReadingGameplay/m_readingText \"Bridges carry roads", screens[1]);

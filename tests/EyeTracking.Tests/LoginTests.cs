@@ -1,20 +1,17 @@
 using System.Text.RegularExpressions;
 using Xunit;
+using static UserHomeSteps;
 
 public class LoginTests
 {
-    const string Login = "wait 1\nset EyeTrackingLogin.emailField mentor@example.test\nset EyeTrackingLogin.passwordField Mentor#2026\ncall EyeTrackingLogin.Login\nwait 1\n";
-    const string Row = "SearchAccounts/searchEyeTrackingAccountsPopup/searchEyeTrackingAccountsContainer/SearchEyeTrackingAccountsEntry";
-    const string Ok = "click GeneralPopup(Clone)/AlphaBackground/Background/OkButton\n";
-
-    static string[] Screens(string output) => Regex.Split(output, "^-- ", RegexOptions.Multiline)[1..];
+    const string Entry = "SearchAccounts/searchEyeTrackingAccountsPopup/searchEyeTrackingAccountsContainer/SearchEyeTrackingAccountsEntry";
 
     [Fact]
     public void WrongPasswordShowsServerMessageAndOkGivesTheFieldsBack()
     {
         using var server = new TestServer();
         string[] screens = Screens(new PlayerRun().Run(server.Url,
-            Login.Replace("Mentor#2026", "Wrong#1") + "show\n" + Ok + "set EyeTrackingLogin.passwordField Mentor#2026\nkey Return\nwait 1\nshow",
+            Login(password: "Wrong#1") + "show\n" + Ok + "set EyeTrackingLogin.passwordField Mentor#2026\nkey Return\nwait 1\nshow",
             "--scene", "EyeTrackingLogin"));
         Assert.Contains("Title \"LOGIN PROBLEM\"", screens[0]);
         Assert.Contains("Content \"The password is incorrect.\"", screens[0]);
@@ -27,7 +24,7 @@ public class LoginTests
         using var server = new TestServer();
         var player = new PlayerRun();
         player.Run(server.Url, "wait 2\ncall EyeTrackingSystemCheck.ForceSystemCheckTobiiConfigurationCertified\ncall EyeTrackingSystemCheck.GoToLoginScreen\n"
-            + Login.Replace("call", "set EyeTrackingLogin.rememberMeObj on\ncall"), "--development");
+            + Login().Replace("call", "set EyeTrackingLogin.rememberMeObj on\ncall"), "--development");
         string[] screens = Screens(player.Run(server.Url, "wait 2\nshow\nset EyeTrackingLogin.emailField mentor@example.test\nwait 0.1\nshow"));
         Assert.Contains("Login/emailField [input \"mentor@example.test\"]", screens[0]);
         Assert.Contains("Login/passwordField [input \"Mentor#2026\"]", screens[0]);
@@ -61,7 +58,7 @@ public class LoginTests
     public void SearchPagesAndTestAccounts()
     {
         using var server = new TestServer();
-        string[] screens = Screens(new PlayerRun().Run(server.Url, Login + "call EyeTrackingSearchHub.SearchForUser\nwait 0.5\nshow\n"
+        string[] screens = Screens(new PlayerRun().Run(server.Url, Login() + "call EyeTrackingSearchHub.SearchForUser\nwait 0.5\nshow\n"
             + "call SearchEyeTrackingAccountsManager.PageRightAction\nwait 0.5\nshow\n"
             + "set SearchEyeTrackingAccountsManager.testAccountsToggle on\ncall SearchEyeTrackingAccountsManager.TestAccountsToggleProcess\nwait 0.5\nshow\n"
             + "set SearchEyeTrackingAccountsManager.testAccountsToggle off\ncall SearchEyeTrackingAccountsManager.TestAccountsToggleProcess\nwait 0.5\nshow",
@@ -79,9 +76,9 @@ public class LoginTests
     public void SearchByKeywordThenSelectingTheRowOpensTheUserHome()
     {
         using var server = new TestServer();
-        string[] screens = Screens(new PlayerRun().Run(server.Url, Login + "call EyeTrackingSearchHub.SearchForUser\nwait 0.5\n"
+        string[] screens = Screens(new PlayerRun().Run(server.Url, Login() + "call EyeTrackingSearchHub.SearchForUser\nwait 0.5\n"
             + "set SearchEyeTrackingAccountsManager.searchKeywordInputField cara\nkey Return\nwait 0.5\nshow\n"
-            + "click " + Row + "/SelectUserButton\nwait 1\nshow", "--scene", "EyeTrackingLogin"));
+            + "click " + Entry + "/SelectUserButton\nwait 1\nshow", "--scene", "EyeTrackingLogin"));
         Assert.Single(Regex.Matches(screens[0], "UserID/Text"));
         Assert.Contains("Name/Text \"Cara Cole\"", screens[0]);
         Assert.StartsWith("EyeTrackingUserHome", screens[1]);
@@ -93,7 +90,7 @@ public class LoginTests
     public void SearchMatchingNobodyShowsAnEmptyList()
     {
         using var server = new TestServer();
-        string screen = Screens(new PlayerRun().Run(server.Url, Login + "call EyeTrackingSearchHub.SearchForUser\nwait 0.5\n"
+        string screen = Screens(new PlayerRun().Run(server.Url, Login() + "call EyeTrackingSearchHub.SearchForUser\nwait 0.5\n"
             + "set SearchEyeTrackingAccountsManager.searchKeywordInputField zzz\nkey Return\nwait 0.5\nshow", "--scene", "EyeTrackingLogin"))[0];
         Assert.Contains("pageNumbersText \"No search results found\"", screen);
         Assert.DoesNotContain("SearchEyeTrackingAccountsEntry", screen);
@@ -103,7 +100,7 @@ public class LoginTests
     public void FindByIDOpensTheUserHomeOrSaysNotFound()
     {
         using var server = new TestServer();
-        string[] screens = Screens(new PlayerRun().Run(server.Url, Login + "call EyeTrackingSearchHub.FindUserWithUserID\nwait 0.2\n"
+        string[] screens = Screens(new PlayerRun().Run(server.Url, Login() + "call EyeTrackingSearchHub.FindUserWithUserID\nwait 0.2\n"
             + "set UserIDPopup.userIdField P-9999\ncall UserIDPopup.ContinueProcess\nwait 0.5\nshow\n" + Ok
             + "set UserIDPopup.userIdField P-2013\ncall UserIDPopup.ContinueProcess\nwait 1\nshow", "--scene", "EyeTrackingLogin"));
         Assert.Contains("Content \"User ID not found - please check the User ID field and try again\"", screens[0]);
@@ -116,7 +113,7 @@ public class LoginTests
     public void LogoutReturnsToTheLoginScreenWithTheTrackerRunning()
     {
         using var server = new TestServer();
-        string output = new PlayerRun().Run(server.Url, Login + "call EyeTrackingSearchHub.Logout\nwait 1\nshow\ntracker off\nwait 0.1", "--scene", "EyeTrackingLogin");
+        string output = new PlayerRun().Run(server.Url, Login() + "call EyeTrackingSearchHub.Logout\nwait 1\nshow\ntracker off\nwait 0.1", "--scene", "EyeTrackingLogin");
         string screen = Screens(output)[0];
         Assert.StartsWith("EyeTrackingLogin", screen);
         Assert.Contains("Login/emailField [input \"\"]", screen);

@@ -1,48 +1,30 @@
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static UserHomeSteps;
 
 // The results of P-2001's sessions, recorded first through the player as a user runs the tests: the
 // graphs, the gaze playbacks, the reading playback and the session's report link.
 public class ResultsTests
 {
-    const string Rows = "UserHome/fullMenuRoot/assessmentSession/assessmentChecklistContainer/";
     const string Sessions = "UserHome/fullMenuRoot/ViewAssessments/viewAssessmentsManagerPopup/assessmentsInfoContainer/AssessmentEntry/AssessmentData/";
     const string Files = "UserHome/fullMenuRoot/ViewAssessments/viewAssessmentsResultsPopup/assessmentFilesInfoContainer/AssessmentFilesInfoEntry/";
     const string Graph = "PerformanceDisplay/Overall Graph/";
 
-    // Login, then P-2001 found by ID: the user home.
-    static string Home(string email = "mentor@example.test", string password = "Mentor#2026") =>
-        $"wait 1\nset EyeTrackingLogin.emailField {email}\nset EyeTrackingLogin.passwordField {password}\ncall EyeTrackingLogin.Login\nwait 1\n" +
-        "call EyeTrackingSearchHub.FindUserWithUserID\nwait 0.5\nset UserIDPopup.userIdField P-2001\ncall UserIDPopup.ContinueProcess\nwait 1\n";
-
     // A new session of the dropdown's type (1 standard, 6 sport: saccades, centre gaze, smooth pursuit), its
     // instructions and calibration marked done by the development build's force buttons.
-    static string NewSession(int type) =>
-        $"call EyeTrackingUserHome.TakeAssessment\nwait 0.5\ncall ViewAssessmentsManager.StartNewSessionForUser\nwait 0.5\nset ViewAssessmentsManager.typeSelectorDropdown {type}\n" +
-        "call ViewAssessmentsManager.StartNewSessionWithAssessmentType\nwait 1\ncall EyeTrackingUserHome.ForceInstructionsDone\nwait 0.5\n" +
-        "call EyeTrackingUserHome.ForceCalibrationDone\ncall EyeTrackingUserHome.ForceTestCalibrationDone\n";
+    static string Session(int type) => NewSession(type) + Ready;
 
-    static string Row(string test) => $"click {Rows}{test}_CHECKLIST_ITEM/ActionButton\n";
-
-    // The practice, then nine saccade targets: the second reaction slow, the third landing past its target
-    // and the fourth short of it, the rest on time; then back to the session.
-    const string Practice = "gaze 0.5 0.5\nwait 14.2\ngaze 0.25 0.5\nwait 0.7\ngaze 0.75 0.5\nwait 0.7\ngaze 0.5 0.5\nwait 6.0333\n";
-    const string Horizontal = Practice + "wait 8.8333\ngaze 0.25 0.5\nwait 1.2167\ngaze 0.75 0.5\nwait 0.8167\ngaze 0.15 0.5\nwait 0.4\ngaze 0.25 0.5\n" +
-        "wait 0.6167\ngaze 0.6 0.5\nwait 0.4\ngaze 0.75 0.5\nwait 0.6167\ngaze 0.25 0.5\nwait 1.0167\ngaze 0.75 0.5\nwait 1.0167\ngaze 0.25 0.5\nwait 1.0167\ngaze 0.75 0.5\nwait 10\n";
-    const string Vertical = Practice + "wait 8.8333\ngaze 0.5 0.75\nwait 1.2167\ngaze 0.5 0.25\nwait 0.8167\ngaze 0.5 0.85\nwait 0.4\ngaze 0.5 0.75\n" +
-        "wait 0.6167\ngaze 0.5 0.4\nwait 0.4\ngaze 0.5 0.25\nwait 0.6167\ngaze 0.5 0.75\nwait 1.0167\ngaze 0.5 0.25\nwait 1.0167\ngaze 0.5 0.75\nwait 1.0167\ngaze 0.5 0.25\nwait 10\n";
-    const string Centre = "wait 7.6\ngaze 0.55 0.5\nwait 5\ngaze 0.5 0.6\nwait 13\n";
+    // The practice, then the nine saccade targets; then back to the session.
+    static readonly string Horizontal = Practice() + HorizontalSaccades() + "wait 10\n";
+    static readonly string Vertical = Practice() + VerticalSaccades() + "wait 10\n";
+    const string Centre = CentreGaze + "wait 13\n";
     const string SmoothPursuit = "gaze 0.5 0.5\nwait 70\n";
     // The development build's button that runs one test of the open session.
     static string Force(string mode, string test) => $"call EyeTrackingUserHome.ForceAssessment {mode}\n{test}";
 
     // The session closed, then its results: the assessments list and the session's results button.
-    const string Results = "call EyeTrackingUserHome.CloseAssessmentSession\ncall EyeTrackingUserHome.TakeAssessment\nwait 0.5\nclick " + Sessions + "ResultsButton\nwait 0.5\n";
-
-    static string[] Screens(string output) => Regex.Split(output, "^-- ", RegexOptions.Multiline)[1..];
-
-    static string[] Run(TestServer server, string commands) => Screens(new PlayerRun().Run(server.Url, commands, "--development", "--scene", "EyeTrackingLogin"));
+    const string Results = "call EyeTrackingUserHome.CloseAssessmentSession\n" + Assessments + "click " + Sessions + "ResultsButton\nwait 0.5\n";
 
     static string Line(string screen, string path) => Regex.Match(screen, "^" + Regex.Escape(path) + ".*$", RegexOptions.Multiline).Value;
 
@@ -50,7 +32,7 @@ public class ResultsTests
     public void SaccadeDataShowsTheUploadedReportThenPagesZoomAndTogglesAndALowAccessLevelIsRefused()
     {
         using var server = new TestServer();
-        string[] s = Run(server, Home() + NewSession(6) + Row("HORIZONTAL_TEST") + Horizontal + Results + "click " + Files + "DataButton\nwait 1\nshow\n"
+        string[] s = Screens(server, Home("P-2001") + Session(6) + Row("HORIZONTAL_TEST") + Horizontal + Results + "click " + Files + "DataButton\nwait 1\nshow\n"
             + "call PerformanceDisplay.UpdatePageInput false\nwait 0.2\nshow\ncall PerformanceDisplay.UpdatePageInput false\nwait 0.2\nshow\n"
             + "call PerformanceDisplay.UpdatePageInput false\nwait 0.2\nshow\ncall PerformanceDisplay.UpdatePageInput true\ncall PerformanceDisplay.UpdatePageInput true\nwait 0.2\n"
             + "call PerformanceDisplay.UpdateZoom true\nwait 0.1\ncall PerformanceDisplay.ToggleLeftGazeTrace\ncall PerformanceDisplay.ToggleCombinedGazeTrace\n"
@@ -86,7 +68,7 @@ public class ResultsTests
         Assert.DoesNotContain("shootLine(Clone)", s[4]);
         Assert.Contains(Files + "AssessmentTest/Text \"Horizontal Saccades\"", s[5]);
 
-        string viewer = Run(server, Home("viewer@example.test", "Viewer#2026") + "call EyeTrackingUserHome.TakeAssessment\nwait 0.5\nclick " + Sessions
+        string viewer = Screens(server, Home("P-2001", "viewer@example.test", "Viewer#2026") + Assessments + "click " + Sessions
             + "ResultsButton\nwait 0.5\nclick " + Files + "DataButton\nwait 1\nshow")[^1];
         Assert.Contains("Title \"DATA ACCESS\"", viewer);
         Assert.StartsWith("EyeTrackingUserHome", viewer);
@@ -96,7 +78,7 @@ public class ResultsTests
     public void CentreAndSmoothPursuitDataOpenOnTheirGraphs()
     {
         using var server = new TestServer();
-        string[] s = Run(server, Home() + NewSession(6) + Force("Assessment_Center", Centre) + Force("Assessment_Smooth_Pursuit", SmoothPursuit) + Results
+        string[] s = Screens(server, Home("P-2001") + Session(6) + Force("Assessment_Center", Centre) + Force("Assessment_Smooth_Pursuit", SmoothPursuit) + Results
             + "click " + Files + "DataButton #1\nwait 1\nshow\ncall PerformanceDisplay.UpdatePageInput true\nwait 0.2\nshow\ncall GraphViewer.QuitGraphViewer\nwait 1\n"
             + "click " + Files + "DataButton #2\nwait 1\nshow");
         Assert.Contains("PerformanceDisplay/m_title \"Center Gaze\"", s[0]);
@@ -122,7 +104,7 @@ public class ResultsTests
             + "call GazeStimulusPlayback.ChangeSpeed true\ncall GazeStimulusPlayback.Restart\nwait 0.1\nshow\n"
             + "click GazeStimulusPlayback/gazeToggles[0]\nclick GazeStimulusPlayback/gazeToggles[1]\nwait 3\nshow\ncall GazeStimulusPlayback.QuitPlayback\nwait 1\nshow\n"
             + "click " + Files + "PlaybackButton #2\nwait 6\nshow\n";
-        string[] s = Run(server, Home() + NewSession(6) + Row("HORIZONTAL_TEST") + Horizontal
+        string[] s = Screens(server, Home("P-2001") + Session(6) + Row("HORIZONTAL_TEST") + Horizontal
             + Force("Assessment_Smooth_Pursuit_Visual", SmoothPursuit) + Results + playback);
         string indicator = "GazeStimulusPlayback/m_playbackData.m_playbackIndicator", centre = "GazeStimulusPlayback/m_playbackTracker_Centre";
         // Just after the gaze's second jump: the target is at a side, the gaze line has its points and spotlights follow the gaze.
@@ -152,9 +134,8 @@ public class ResultsTests
     public void ReadingPlaybackShowsThePassageWithItsGazeLine()
     {
         using var server = new TestServer();
-        string read = Row("READING_TEST") + "wait 1.5\nkey Space\nwait 0.5\ngaze 0.25 0.25\nwait 1.7\ngaze 0.3 0.4\nwait 3\ngaze 0.6 0.6\nwait 2\n"
-            + "gaze 0.75 0.75\nwait 1\nkey Space\nwait 1\nkey Escape\nwait 1\n";
-        string[] s = Run(server, Home() + NewSession(1) + read + Results + "click " + Files + "ViewButton\nwait 3\nshow\n"
+        string read = Row("READING_TEST") + FirstPassage() + "key Escape\nwait 1\n";
+        string[] s = Screens(server, Home("P-2001") + Session(1) + read + Results + "click " + Files + "ViewButton\nwait 3\nshow\n"
             + "call ReadingGameplay.TogglePause\nwait 0.1\nshow\nwait 1\nshow\ncall ReadingGameplay.TogglePause\ncall ReadingGameplay.ChangeSpeed false\nshow\n"
             + "call ReadingGameplay.Restart\nwait 0.1\nshow\ncall ReadingGameplay.QuitPlayback\nwait 1\nshow");
         string line = "ReadingGameplay/m_playbackUIRoot/m_playbackTracker_Centre", indicator = "ReadingGameplay/m_playbackUIRoot/m_playbackData.m_playbackIndicator";
@@ -172,11 +153,11 @@ public class ResultsTests
     public void ReportOfACompleteSessionOpensItsLinkAndOfAnIncompleteOneSaysSo()
     {
         using var server = new TestServer();
-        string output = new PlayerRun().Run(server.Url, Home() + NewSession(6) + Force("Assessment_Center", Centre) + "call EyeTrackingUserHome.CloseAssessmentSession\n"
-            + NewSession(6) + Row("HORIZONTAL_TEST") + Horizontal + Row("VERTICAL_TEST") + Vertical + Row("CENTER_GAZE_TEST") + Centre
+        string output = Output(server, Home("P-2001") + Session(6) + Force("Assessment_Center", Centre) + "call EyeTrackingUserHome.CloseAssessmentSession\n"
+            + Session(6) + Row("HORIZONTAL_TEST") + Horizontal + Row("VERTICAL_TEST") + Vertical + Row("CENTER_GAZE_TEST") + Centre
             + Row("SMOOTH_PURSUIT_TEST") + SmoothPursuit + Row("SMOOTH_PURSUIT_AUDITORY_VISUAL_TEST") + SmoothPursuit
-            + "call EyeTrackingUserHome.CloseAssessmentSession\ncall EyeTrackingUserHome.TakeAssessment\nwait 0.5\n"
-            + "click " + Sessions + "ReportButton #1\nclick " + Sessions + "ReportButton #2\nshow", "--development", "--scene", "EyeTrackingLogin");
+            + "call EyeTrackingUserHome.CloseAssessmentSession\n" + Assessments
+            + "click " + Sessions + "ReportButton #1\nclick " + Sessions + "ReportButton #2\nshow");
         string complete;
         lock (server.Store) complete = server.Store.Sessions.Single(session => server.Store.NextTest(session) == 0).Guid;
         Assert.Contains("OpenURL: " + server.Url + "Reports/" + complete + "\n", output);

@@ -4,10 +4,10 @@ public class StartupTests
 {
     const string Popup = "AlphaBackground/Background/";
 
-    // A certified system check (its stored flags), set through the development build's force button.
-    static PlayerRun Certified(TestServer server)
+    // A certified system check (its stored flags) for this player (or a new one), set through the development build's force button.
+    static PlayerRun Certified(TestServer server, PlayerRun player = null)
     {
-        var player = new PlayerRun();
+        player ??= new PlayerRun();
         player.Run(server.Url, "wait 2\ncall EyeTrackingSystemCheck.ForceSystemCheckTobiiConfigurationCertified", "--development");
         return player;
     }
@@ -18,7 +18,7 @@ public class StartupTests
         using var server = new TestServer();
         var player = new PlayerRun();
         Assert.Contains("-- EyeTrackingSystemCheck", player.Run(server.Url, "wait 2\nshow"));
-        player.Run(server.Url, "wait 2\ncall EyeTrackingSystemCheck.ForceSystemCheckTobiiConfigurationCertified", "--development");
+        Certified(server, player);
         Assert.Contains("-- EyeTrackingLogin", player.Run(server.Url, "wait 2\nshow"));
     }
 
@@ -53,7 +53,7 @@ public class StartupTests
         string screen = player.WaitFor("OkButton");
         Assert.Contains("Title \"PLATFORM NOT SUPPORTED\"", screen);
         Assert.DoesNotContain("-- EyeTrackingSystemCheck", screen);
-        player.Send("click GeneralPopup(Clone)/" + Popup + "OkButton");
+        player.Send(UserHomeSteps.Ok);
         Assert.True(player.HasEnded());
     }
 

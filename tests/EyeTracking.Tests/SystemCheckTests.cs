@@ -5,7 +5,7 @@ using Xunit;
 // The system check (PLAN.md job 3), run as a user does; a row's tick colour says done or not done.
 public class SystemCheckTests
 {
-    const string Rows = "SystemCheck/systemCheckChecklistContainer/", Ok = "GeneralPopup(Clone)/AlphaBackground/Background/OkButton";
+    const string Rows = "SystemCheck/systemCheckChecklistContainer/";
     const string DebugButtons = "SystemCheck/debugButtonsCollections[0]/", Force = DebugButtons + "ForceButtons/";
     const string Done = " [colour RGBA(0.000, 1.000, 0.000, 1.000)]", NotDone = " [colour RGBA(0.500, 0.500, 0.500, 1.000)]";
     const string Services = "TOBII_SERVICES_INSTALLED", ConfigApp = "TOBII_CONFIGURATION_APP_INSTALLED", Certified = "TOBII_CONFIGURATION_CERTIFIED";
@@ -42,7 +42,7 @@ public class SystemCheckTests
         using var player = new PlayerRun().Start(server.Url);
         player.Send($"wait 2\nclick {Action(Services)}\nwait 1\nshow");
         Installer(player);
-        player.Send($"wait 2.5\nshow\nclick {Ok}\nwait 0.5\nshow\nquit");
+        player.Send($"wait 2.5\nshow\n{UserHomeSteps.Ok}wait 0.5\nshow\nquit");
         string[] screens = Screens(player.Finish());
         Assert.Contains("LoadingPopup(Clone)", screens[1]);
         Assert.DoesNotContain("ZingTobiiEyeTracker", screens[1]);
@@ -101,7 +101,7 @@ public class SystemCheckTests
         using var player = new PlayerRun().Start(server.Url, "--development");
         player.Send($"wait 2\nclick {Force}forceTobiiServicesInstallButton\nwait 0.5\nclick {DebugButtons}UninstallServicesButton\nshow");
         Installer(player);
-        player.Send($"wait 3\nshow\nclick {Ok}\nwait 1\nshow\nquit");
+        player.Send($"wait 3\nshow\n{UserHomeSteps.Ok}wait 1\nshow\nquit");
         string[] screens = Screens(player.Finish()).Skip(1).ToArray();
         Assert.Contains("Content \"Tobii Services uninstallation attempted\"", screens[1]);
         Assert.Contains(Tick(Services) + Done, screens[1]);

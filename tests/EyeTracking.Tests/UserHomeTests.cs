@@ -38,8 +38,8 @@ public class UserHomeTests
     {
         using var server = new TestServer();
         await SessionWith(server, "Assessment_Reading");
-        string[] screens = Screens(server, Home("P-2002") + "call EyeTrackingUserHome.TakeAssessment\nwait 0.5\nshow\n"
-            + "call EyeTrackingUserHome.CloseUserHomeAndGoToSearchHub\nwait 0.5\n" + Find("P-2001") + "call EyeTrackingUserHome.TakeAssessment\nwait 0.5\nshow");
+        string[] screens = Screens(server, Home("P-2002") + Assessments + "show\n"
+            + "call EyeTrackingUserHome.CloseUserHomeAndGoToSearchHub\nwait 0.5\n" + Find("P-2001") + Assessments + "show");
         Assert.Matches(Entry + "/DateTime/Text \"\\d\\d/\\d\\d/\\d{4} \\d\\d:\\d\\d\"", screens[0]);
         Assert.Contains(Entry + "/AssessmentType/Text \"Initial Standard Assessment\"", screens[0]);
         Assert.Contains(Entry + "/Status/OpenButton/Text \"Continue\"", screens[0]);
@@ -53,8 +53,7 @@ public class UserHomeTests
     public void NewSessionRefusesNoTypeThenOpensTheChosenTypesChecklist()
     {
         using var server = new TestServer();
-        string[] screens = Screens(server, Home("P-2001") + "call EyeTrackingUserHome.TakeAssessment\nwait 0.5\ncall ViewAssessmentsManager.StartNewSessionForUser\nwait 0.5\n"
-            + "call ViewAssessmentsManager.StartNewSessionWithAssessmentType\nshow\n" + Ok
+        string[] screens = Screens(server, Home("P-2001") + NewSessionTypes + "call ViewAssessmentsManager.StartNewSessionWithAssessmentType\nshow\n" + Ok
             + "set ViewAssessmentsManager.typeSelectorDropdown 4\ncall ViewAssessmentsManager.StartNewSessionWithAssessmentType\nwait 1\nshow");
         Assert.Contains("[dropdown ---|Initial Standard Assessment|Six Month Assessment|Additional Standard Assessment|Smooth Pursuit Assessment|"
             + "Standard Assessment with Smooth Pursuit|Sport Assessment with Smooth Pursuit = 0]", screens[0]);
@@ -68,8 +67,7 @@ public class UserHomeTests
     public void MentorWithNoPermittedTypeGetsThePermissionsPopup()
     {
         using var server = new TestServer();
-        string[] screens = Screens(server, Home("P-4001", "nobody@example.test", "Nobody#2026")
-            + "call EyeTrackingUserHome.TakeAssessment\nwait 0.5\ncall ViewAssessmentsManager.StartNewSessionForUser\nwait 0.5\nshow");
+        string[] screens = Screens(server, Home("P-4001", "nobody@example.test", "Nobody#2026") + NewSessionTypes + "show");
         Assert.Contains("Title \"ASSESSMENT PERMISSIONS ERROR\"", screens[0]);
         Assert.DoesNotContain("typeSelectorDropdown", screens[0]);
     }
@@ -78,7 +76,7 @@ public class UserHomeTests
     public void InstructionsOfANewSessionPlayThenShowDone()
     {
         using var server = new TestServer();
-        string[] screens = Screens(server, Home("P-2001") + NewSession() + "click " + Rows + "INSTRUCTIONS_CHECKLIST_ITEM/ActionButton\nwait 0.5\nshow\nwait 4\nshow");
+        string[] screens = Screens(server, Home("P-2001") + NewSession() + Row("INSTRUCTIONS") + "wait 0.5\nshow\nwait 4\nshow");
         Assert.StartsWith("PreAssessmentInstructions", screens[0]);
         Assert.StartsWith("EyeTrackingUserHome", screens[1]);
         Assert.Contains(Rows + "INSTRUCTIONS_CHECKLIST_ITEM" + Done, screens[1]);
@@ -89,7 +87,7 @@ public class UserHomeTests
     public void CalibrationIsUnsuccessfulWithNoGazeAbortsOnEscapeAndSucceedsWithGaze()
     {
         using var server = new TestServer();
-        string calibrate = "click " + Rows + "CALIBRATE_EYE_TRACKER_CHECKLIST_ITEM/ActionButton\n";
+        string calibrate = Row("CALIBRATE_EYE_TRACKER");
         string[] screens = Screens(server, Home("P-2001") + NewSession() + Prepared + "gaze off\n" + calibrate + "wait 1\nshow\n"
             + "call TobiiCalibrationManager.ExitCalibration\ngaze 0.5 0.5\n" + calibrate + "wait 1.5\nshow\nkey Escape\nwait 0.5\nshow\n"
             + "call TobiiCalibrationManager.ExitCalibration\n" + calibrate + "wait 20\nshow");
@@ -105,7 +103,7 @@ public class UserHomeTests
     {
         using var server = new TestServer();
         string[] screens = Screens(server, Home("P-2001") + NewSession() + Prepared + "call EyeTrackingUserHome.ForceCalibrationDone\n"
-            + "click " + Rows + "TEST_CALIBRATION_CHECKLIST_ITEM/ActionButton\ngaze 0.75 0.25\nwait 0.2\nshow\ngaze 0.1 0.9\nwait 0.2\nshow\n"
+            + Row("TEST_CALIBRATION") + "gaze 0.75 0.25\nwait 0.2\nshow\ngaze 0.1 0.9\nwait 0.2\nshow\n"
             + "call EyeTrackingUserHome.ExitTestEyeTracker\nwait 0.2\nshow");
         Assert.Contains("UserHome/testEyeTracking/TestTobiiGaze/m_gazePoints[0] at (480.00, 270.00, 0.00)", screens[0]);
         Assert.DoesNotContain("fullMenuRoot", screens[0]);
@@ -119,7 +117,7 @@ public class UserHomeTests
     {
         using var server = new TestServer();
         string[] screens = Screens(server, Home("P-2001") + NewSession() + Prepared + "call EyeTrackingUserHome.ForceCalibrationDone\n"
-            + "click " + Rows + "TEST_CALIBRATION_CHECKLIST_ITEM/ActionButton\nhead 0.5 0.5 0.1\nwait 0.2\nshow\nhead 0.5 0.5 0.5\nwait 0.2\nshow\n"
+            + Row("TEST_CALIBRATION") + "head 0.5 0.5 0.1\nwait 0.2\nshow\nhead 0.5 0.5 0.5\nwait 0.2\nshow\n"
             + "head 0.5 0.5 0.9\nwait 0.2\nshow\ngaze off\nwait 2.5\nshow");
         Assert.Contains("promptText \"You are too close", screens[0]);
         Assert.Contains("positionBoxHelper [colour RGBA(1.000, 0.500, 0.000, 1.000)]", screens[0]);
@@ -133,8 +131,8 @@ public class UserHomeTests
     {
         using var server = new TestServer();
         string popup = "Title \"EYE TRACKER NOT CONNECTED\"";
-        string calibrate = "click " + Rows + "CALIBRATE_EYE_TRACKER_CHECKLIST_ITEM/ActionButton\nwait 0.2\nshow\n";
-        string test = "click " + Rows + "READING_TEST_CHECKLIST_ITEM/ActionButton\nwait 0.2\nshow\n";
+        string calibrate = Row("CALIBRATE_EYE_TRACKER") + "wait 0.2\nshow\n";
+        string test = Row("READING_TEST") + "wait 0.2\nshow\n";
         string[] screens = Screens(server, Home("P-2001") + NewSession() + Prepared + "tracker off\nwait 0.2\n" + calibrate + Ok + "tracker on\nwait 0.2\n" + calibrate
             + "wait 11\ncall EyeTrackingUserHome.ForceTestCalibrationDone\ntracker off\nwait 0.2\n" + test + Ok + "tracker on\nwait 0.2\n" + test);
         Assert.Contains(popup, screens[0]);
@@ -149,7 +147,7 @@ public class UserHomeTests
     public void ParticipantUnderSevenGetsTheDateOfBirthPopup()
     {
         using var server = new TestServer();
-        string[] screens = Screens(server, Home("P-2013") + "call EyeTrackingUserHome.TakeAssessment\nwait 0.5\nshow");
+        string[] screens = Screens(server, Home("P-2013") + Assessments + "show");
         Assert.Contains("Title \"DATE OF BIRTH INVALID\"", screens[0]);
         Assert.DoesNotContain("viewAssessmentsManagerPopup", screens[0]);
     }
@@ -159,9 +157,9 @@ public class UserHomeTests
     {
         using var server = new TestServer();
         await SessionWith(server, "Assessment_Reading", "Assessment_Reading2", "Assessment_Horizontal", "Assessment_Vertical");
-        string[] screens = Screens(server, Home("P-2002") + "call EyeTrackingUserHome.TakeAssessment\nwait 0.5\nclick " + Entry + "/Status/OpenButton\nwait 1\n"
+        string[] screens = Screens(server, Home("P-2002") + Assessments + "click " + Entry + "/Status/OpenButton\nwait 1\n"
             + "call EyeTrackingUserHome.ForceCalibrationDone\ncall EyeTrackingUserHome.ForceTestCalibrationDone\nshow\n"
-            + "click " + Rows + "CENTER_GAZE_TEST_CHECKLIST_ITEM/ActionButton\nwait 0.2\nshow");
+            + Row("CENTER_GAZE_TEST") + "wait 0.2\nshow");
         foreach (string row in new[] { "INSTRUCTIONS", "READING_TEST", "HORIZONTAL_TEST", "VERTICAL_TEST" })
             Assert.Contains(Rows + row + "_CHECKLIST_ITEM" + Done, screens[0]);
         Assert.Contains(Rows + "CENTER_GAZE_TEST_CHECKLIST_ITEM" + NotDone, screens[0]);
