@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Gives the scene's recorder, display and stats. They are held from Awake on, because the display's
-/// object is switched off later and could no longer be found; the recorder must not sit on that object.
+/// Gives the scene's recorder, display and stats, held as the scene's references because the display's
+/// object is switched off and could no longer be found; the recorder must not sit on that object.
 /// </summary>
 public class PerformanceTracking : MonoBehaviour
 {
@@ -18,19 +18,6 @@ public class PerformanceTracking : MonoBehaviour
     private void Awake()
     {
         Instance = this;
-
-        if (m_performanceRecorder == null)
-        {
-            m_performanceRecorder = FindObjectOfType<PerformanceRecorder>();
-        }
-        if (m_performanceDisplay == null)
-        {
-            m_performanceDisplay = FindObjectOfType<PerformanceDisplay>();
-        }
-        if (m_performanceStats == null)
-        {
-            m_performanceStats = FindObjectOfType<PerformanceStats>();
-        }
     }
 
     public PerformanceRecorder GetPerformanceRecorder()
