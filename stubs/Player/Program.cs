@@ -24,6 +24,7 @@ public static class Program
         }
         PointServerAt(server.EndsWith("/") ? server : server + "/");
         GameSystemPrefab = BuildGameSystemPrefab();
+        SceneTable.Prefabs();
         EngineHost.SceneBuilder = SceneTable.Build;
         EngineHost.LoadScene(scene);
 

@@ -31,14 +31,6 @@ public static partial class SceneTable
         if (!s_scenes.TryGetValue(scene, out MethodInfo build))
             throw new ArgumentException("no scene " + scene);
         Set(Add<GameSystemHolder>("GameSystemHolder"), "m_gameSystemPrefab", Program.GameSystemPrefab);
-        Prefabs();
-        // The colour bank prefab's palette, as far as the screens tell states apart by it: ticks are
-        // done (Secondary) or not done (Grey).
-        Resources.Load<ColourBank>("ColourBank").appColours.colourBankData = new List<ColourBank.ColourBankDataEntry>
-        {
-            new ColourBank.ColourBankDataEntry { colourType = ColourBank.ColourType.Secondary, colour = Color.green },
-            new ColourBank.ColourBankDataEntry { colourType = ColourBank.ColourType.Grey, colour = new Color(0.5f, 0.5f, 0.5f) },
-        };
         build.Invoke(null, null);
     }
 
@@ -79,9 +71,17 @@ public static partial class SceneTable
         }
     }
 
-    // The small components the prefabs carry: the loading popup's spinner, the hover cursor on popup buttons.
-    static void Prefabs()
+    // Prefab content every scene shares, made once at start: the colour bank's palette, the loading
+    // popup's spinner, the hover cursor on popup buttons.
+    public static void Prefabs()
     {
+        // The colour bank prefab's palette, as far as the screens tell states apart by it: ticks are
+        // done (Secondary) or not done (Grey).
+        Resources.Load<ColourBank>("ColourBank").appColours.colourBankData = new List<ColourBank.ColourBankDataEntry>
+        {
+            new ColourBank.ColourBankDataEntry { colourType = ColourBank.ColourType.Secondary, colour = Color.green },
+            new ColourBank.ColourBankDataEntry { colourType = ColourBank.ColourType.Grey, colour = new Color(0.5f, 0.5f, 0.5f) },
+        };
         Resources.Load<Transform>("LoadingPopup").Find("Spinner").GetComponent<RotateSpinner>();
         foreach (string button in new[] { "ServerErrorPopup/RetryButton", "ServerErrorPopup/QuitButton", "GeneralPopup/OkButton", "UpdatePopup/UpdateButton", "UpdatePopup/DismissButton" })
         {
