@@ -102,6 +102,12 @@ public static partial class SceneTable
     [Scene("HeadPoseTest")]
     static void HeadPoseTestScene() => Add<HeadPoseTest>("HeadPoseTest");
 
+    // The report tool reads the saved file through the performance tracking, as the playback does.
     [Scene("ReportFileGenerator")]
-    static void ReportFileGeneratorScene() => Add<ReportFileGenerator>("ReportFileGenerator");
+    static void ReportFileGeneratorScene()
+    {
+        Add<ReportFileGenerator>("ReportFileGenerator");
+        Object("PerformanceTracking", typeof(PerformanceTracking), typeof(PerformanceRecorder), typeof(PerformanceStats));
+        Object("PerformanceDisplay", typeof(PerformanceDisplay)).SetActive(false);
+    }
 }
