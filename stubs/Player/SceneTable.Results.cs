@@ -78,6 +78,13 @@ public static partial class SceneTable
         var playback = Add<GazeStimulusPlayback>("GazeStimulusPlayback");
         Put(playback, "stimulusTargetPrefab", Resources.Load<Transform>("Targets/Target"));
         PlaybackControls(playback);
+        TrackingWithoutGraph();
+    }
+
+    // The performance tracking of a scene that shows no graph: the recorder and stats on their own object,
+    // and the display, which the code still assesses with, switched off.
+    static void TrackingWithoutGraph()
+    {
         Object("PerformanceTracking", typeof(PerformanceTracking), typeof(PerformanceRecorder), typeof(PerformanceStats));
         Object("PerformanceDisplay", typeof(PerformanceDisplay)).SetActive(false);
     }

@@ -107,7 +107,6 @@ public static partial class SceneTable
     static void ReportFileGeneratorScene()
     {
         Add<ReportFileGenerator>("ReportFileGenerator");
-        Object("PerformanceTracking", typeof(PerformanceTracking), typeof(PerformanceRecorder), typeof(PerformanceStats));
-        Object("PerformanceDisplay", typeof(PerformanceDisplay)).SetActive(false);
+        TrackingWithoutGraph();
     }
 }
