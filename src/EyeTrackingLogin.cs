@@ -214,7 +214,8 @@ public class EyeTrackingLogin : MonoBehaviour
         {
             PlayerPrefs.SetInt(GameSystem.PlayerPrefsManager.GetPlayerPrefsIdenfier(GameSystem.PlayerPrefsManager.PlayerPrefsIdenifier.REMEMBER_ME), 1);
             PlayerPrefs.SetString(GameSystem.PlayerPrefsManager.GetPlayerPrefsIdenfier(GameSystem.PlayerPrefsManager.PlayerPrefsIdenifier.USERNAME), emailField.text);
-            PlayerPrefs.SetString(GameSystem.PlayerPrefsManager.GetPlayerPrefsIdenfier(GameSystem.PlayerPrefsManager.PlayerPrefsIdenifier.PASSWORD), passwordField.text);
+            // Only the email is remembered; the password is never stored.
+            PlayerPrefs.DeleteKey(GameSystem.PlayerPrefsManager.GetPlayerPrefsIdenfier(GameSystem.PlayerPrefsManager.PlayerPrefsIdenifier.PASSWORD));
         }
         // Forget user login credentials
         else

@@ -1253,9 +1253,21 @@ public class GameSystem : Singleton<GameSystem>
             {
                 if (request.downloadHandler != null && !string.IsNullOrEmpty(request.downloadHandler.text))
                 {
-                    LogAfterNetworkCortexRequest(NetworkCortexAfterRequestLogStatus.SUCCESS, request, timeTaken);
+                    try
+                    {
+                        verifyUserIDResult = JsonMapper.ToObject<VerifyUserIDResult>(request.downloadHandler.text);
+                    }
+                    catch (JsonException ex)
+                    {
+                        LogAfterNetworkCortexRequest(NetworkCortexAfterRequestLogStatus.EXCEPTION, request, timeTaken, ex);
 
-                    verifyUserIDResult = JsonMapper.ToObject<VerifyUserIDResult>(request.downloadHandler.text);
+                        if (callbackFailed != null)
+                            callbackFailed(++_retryNumber, data, callbackSuccess);
+
+                        yield break;
+                    }
+
+                    LogAfterNetworkCortexRequest(NetworkCortexAfterRequestLogStatus.SUCCESS, request, timeTaken);
 
                     if (callbackSuccess != null)
                         callbackSuccess();

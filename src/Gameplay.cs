@@ -255,6 +255,7 @@ public class Gameplay : MonoBehaviour
                     workingSmoothPursuitTimer = initialTimeToDoArc;
                     workingTimeToDoArc = initialTimeToDoArc;
                     totalSmoothPursuitTimer = 0.0f;
+                    smoothPursuitTestDelayTimer = 0.0f;
                     goingRight = true;
                 }
 

@@ -449,7 +449,7 @@ public class GazeStimulusPlayback : MonoBehaviour
         // Set the playback tracker line points
         m_playbackIndex_Left = Mathf.Clamp(m_playbackIndex_Left, 0, gazeData.m_trackerPointLeftData.Count - 1);
 
-        if (currentPlaybackTime >= gazeData.m_trackerPointLeftData[m_playbackIndex_Left].m_time)
+        while (!m_finishLeft && currentPlaybackTime >= gazeData.m_trackerPointLeftData[m_playbackIndex_Left].m_time)
         {
             Vector3 newPoint = new Vector3(gazeData.m_trackerPointLeftData[m_playbackIndex_Left].m_position.x * displayWidth, gazeData.m_trackerPointLeftData[m_playbackIndex_Left].m_position.y * displayHeight, -5.0f);
             if(previousLeftTrackerLinePointPlaced == Vector3.zero || Vector3.Distance(newPoint, previousLeftTrackerLinePointPlaced) >= this.currentMinimumDistanceTrackerLinePointThreshold)
@@ -497,7 +497,7 @@ public class GazeStimulusPlayback : MonoBehaviour
         // Set the playback tracker line points
         m_playbackIndex_Right = Mathf.Clamp(m_playbackIndex_Right, 0, gazeData.m_trackerPointRightData.Count - 1);
 
-        if (currentPlaybackTime >= gazeData.m_trackerPointRightData[m_playbackIndex_Right].m_time)
+        while (!m_finishRight && currentPlaybackTime >= gazeData.m_trackerPointRightData[m_playbackIndex_Right].m_time)
         {
             Vector3 newPoint = new Vector3(gazeData.m_trackerPointRightData[m_playbackIndex_Right].m_position.x * displayWidth, gazeData.m_trackerPointRightData[m_playbackIndex_Right].m_position.y * displayHeight, -5.0f);
 
@@ -546,7 +546,7 @@ public class GazeStimulusPlayback : MonoBehaviour
         // Set the playback tracker line points
         m_playbackIndex_Centre = Mathf.Clamp(m_playbackIndex_Centre, 0, gazeData.m_trackerPointData.Count - 1);
 
-        if (currentPlaybackTime >= gazeData.m_trackerPointData[m_playbackIndex_Centre].m_time)
+        while (!m_finishCentre && currentPlaybackTime >= gazeData.m_trackerPointData[m_playbackIndex_Centre].m_time)
         {
             Vector3 newPoint = new Vector3(gazeData.m_trackerPointData[m_playbackIndex_Centre].m_position.x * displayWidth, gazeData.m_trackerPointData[m_playbackIndex_Centre].m_position.y * displayHeight, -5.0f);
 
@@ -608,7 +608,7 @@ public class GazeStimulusPlayback : MonoBehaviour
         // Set the playback tracker line points
         m_playbackIndex_Stimulus = Mathf.Clamp(m_playbackIndex_Stimulus, 0, gazeData.m_targetPointData.Count - 1);
 
-        if (currentPlaybackTime >= gazeData.m_targetPointData[m_playbackIndex_Stimulus].m_time)
+        while (!m_finishTarget && currentPlaybackTime >= gazeData.m_targetPointData[m_playbackIndex_Stimulus].m_time)
         {
             Vector3 newTargetLocation = new Vector3(1920f * gazeData.m_targetPointData[m_playbackIndex_Stimulus].m_position.x / 2,
                 GameSystem.GetResolutionHeightForWidthAndAspectRatio(1920) * gazeData.m_targetPointData[m_playbackIndex_Stimulus].m_position.y / 2, -20.0f);

@@ -712,10 +712,13 @@ public class PerformanceDisplay : MonoBehaviour
 			// Every tracking type other than XAxis reads the y component.
 			num = ((graphData.m_trackingType != PerformanceRecorder.TrackingType.XAxis) ? targetPointData[i].m_position.y : targetPointData[i].m_position.x);
 			PerformanceRecorder.GazeDataInfo[] allDataWithinTimeRange = GetAllDataWithinTimeRange(time, time2, assessDisplayType);
-			// A target with no gaze samples in its window gets no reaction data and adds no entry
-			// to list.
+			// A target with no gaze samples in its window gets no reaction data and an empty entry
+			// in list, so list keeps one entry per target. The next window still measures from
+			// this target's position.
 			if (allDataWithinTimeRange == null || allDataWithinTimeRange.Length == 0)
 			{
+				list.Add(default);
+				num3 = num;
 				continue;
 			}
 			list.Add(allDataWithinTimeRange[0]);
@@ -773,8 +776,7 @@ public class PerformanceDisplay : MonoBehaviour
 			// The window for the next target measures movement away from this target's position.
 			num3 = num;
 		}
-		// Bounded by the count of windows that held gaze data, because the first pass adds to list
-		// only for those.
+		// list holds one entry per target, so this bound is the target count.
 		for (int k = 0; k < targetPointData.Count && k < list.Count; k++)
 		{
 			flag = false;

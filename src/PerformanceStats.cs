@@ -116,19 +116,19 @@ public class PerformanceStats : MonoBehaviour
         {
             m_statData[(int)assessType].m_accuracy = new float[total];
         }
-        if (m_statData[(int)assessType].m_premptTargets == null )
+        if (m_statData[(int)assessType].m_premptTargets == null || m_statData[(int)assessType].m_premptTargets.Length < total)
         {
             m_statData[(int)assessType].m_premptTargets = new bool[total];
         }
-        if (m_statData[(int)assessType].m_overshootTargets == null)
+        if (m_statData[(int)assessType].m_overshootTargets == null || m_statData[(int)assessType].m_overshootTargets.Length < total)
         {
             m_statData[(int)assessType].m_overshootTargets = new bool[total];
         }
-        if (m_statData[(int)assessType].m_undershootTargets == null)
+        if (m_statData[(int)assessType].m_undershootTargets == null || m_statData[(int)assessType].m_undershootTargets.Length < total)
         {
             m_statData[(int)assessType].m_undershootTargets = new bool[total];
         }
-        if (m_statData[(int)assessType].m_slowReactionsTargets == null)
+        if (m_statData[(int)assessType].m_slowReactionsTargets == null || m_statData[(int)assessType].m_slowReactionsTargets.Length < total)
         {
             m_statData[(int)assessType].m_slowReactionsTargets = new bool[total];
         }

@@ -895,7 +895,7 @@ public class ReadingGameplay : MonoBehaviour
         float trackerMaxHeight = (PerformanceTracking.Instance.GetPerformanceDisplay().m_maxHeight * 0.5f);
         m_playbackIndex_Left = Mathf.Clamp(m_playbackIndex_Left, 0, m_graphData.m_trackerPointLeftData.Count - 1);
 
-        if (currentPlaybackTime >= m_graphData.m_trackerPointLeftData[m_playbackIndex_Left].m_time)
+        while (!m_finishLeft && currentPlaybackTime >= m_graphData.m_trackerPointLeftData[m_playbackIndex_Left].m_time)
         {
             Vector3 point1 = new Vector3(m_graphData.m_trackerPointLeftData[m_playbackIndex_Left].m_position.x * trackerMaxWidth, m_graphData.m_trackerPointLeftData[m_playbackIndex_Left].m_position.y * trackerMaxHeight, -5f);
 
@@ -929,7 +929,7 @@ public class ReadingGameplay : MonoBehaviour
         float trackerMaxHeight = (PerformanceTracking.Instance.GetPerformanceDisplay().m_maxHeight * 0.5f);
         m_playbackIndex_Right = Mathf.Clamp(m_playbackIndex_Right, 0, m_graphData.m_trackerPointRightData.Count - 1);
 
-        if (currentPlaybackTime >= m_graphData.m_trackerPointRightData[m_playbackIndex_Right].m_time)
+        while (!m_finishRight && currentPlaybackTime >= m_graphData.m_trackerPointRightData[m_playbackIndex_Right].m_time)
         {
             Vector3 point1 = new Vector3(m_graphData.m_trackerPointRightData[m_playbackIndex_Right].m_position.x * trackerMaxWidth, m_graphData.m_trackerPointRightData[m_playbackIndex_Right].m_position.y * trackerMaxHeight, -5f);
 
@@ -963,7 +963,7 @@ public class ReadingGameplay : MonoBehaviour
         float trackerMaxHeight = (PerformanceTracking.Instance.GetPerformanceDisplay().m_maxHeight * 0.5f);
         m_playbackIndex_Centre = Mathf.Clamp(m_playbackIndex_Centre, 0, m_graphData.m_trackerPointData.Count - 1);
 
-        if (currentPlaybackTime >= m_graphData.m_trackerPointData[m_playbackIndex_Centre].m_time)
+        while (!m_finishCentre && currentPlaybackTime >= m_graphData.m_trackerPointData[m_playbackIndex_Centre].m_time)
         {
             Vector3 point1 = new Vector3(m_graphData.m_trackerPointData[m_playbackIndex_Centre].m_position.x * trackerMaxWidth, m_graphData.m_trackerPointData[m_playbackIndex_Centre].m_position.y * trackerMaxHeight, -5f);
 

@@ -13,21 +13,20 @@ public class ReportFileGenerator : MonoBehaviour
 {
     
     public TMP_InputField jsonField;
+    // The saved session file to report on, set on the component.
+    public String textFile = "";
     // Start is called before the first frame update
     
     void Start()
     {
         // default fade in length
         Singleton<FadeManager>.Instance.FadeIn(0.5f);
-        
-        String textFile = "";
 
         List<String> FileLines = new List<String>();
         
         String collectedStringForDeserialize = "";
 
-        // textFile starts empty, so the loading and report steps only run if a path is assigned
-        // before this check.
+        // With no file set, nothing is loaded or reported.
         if (textFile.Length > 0)
         {
             using (StreamReader sr = new StreamReader(new FileStream(textFile, FileMode.Open, FileAccess.Read), System.Text.Encoding.UTF8))

@@ -108,7 +108,6 @@ public class SearchEyeTrackingAccountsManager : MonoBehaviour
     }
 
     void SetupPageNumbersAndPageButtons(){
-        // With no results the arrow buttons keep the active state SetPageInfoIsActive gave them.
         if(GameSystem.searchEyeTrackingAccountsResult.no_of_search_results > 0){
             pageNumbersText.GetComponent<TextMeshProUGUI>().text = "Page " + (currentPage + 1) .ToString() + " / " + GetNumberOfPagesRequired().ToString();
             // The left arrow shows only after the first page. The right arrow shows only before
@@ -117,6 +116,8 @@ public class SearchEyeTrackingAccountsManager : MonoBehaviour
             pageRightButton.gameObject.SetActive(((currentPage + 1)  < GetNumberOfPagesRequired()) ? true : false);
         }else{
             pageNumbersText.GetComponent<TextMeshProUGUI>().text = "No search results found";
+            pageLeftButton.gameObject.SetActive(false);
+            pageRightButton.gameObject.SetActive(false);
         }
     }
 

@@ -6,7 +6,7 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 {
     /// <summary>
     /// One flag for each closed generic type. Once set, Instance returns null, so no new object is
-    /// created while the app is quitting or being torn down.
+    /// created while the app is quitting.
     /// </summary>
     private static bool m_ShuttingDown = false;
     private static object m_Lock = new object();
@@ -66,8 +66,8 @@ public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
 
     private void OnDestroy()
     {
-        // Destroying an instance, including through Destroy(), sets the shutting-down flag. After
-        // that, Instance returns null for this type until the flag is reset.
-        m_ShuttingDown = true;
+        // Only the instance itself is forgotten, so the next Instance finds or creates another;
+        // a destroyed duplicate changes nothing.
+        if (m_Instance == this) m_Instance = null;
     }
 }

@@ -55,13 +55,6 @@ public class TobiiCalibrationManager : MonoBehaviour
 
     // entry point to start calibration 
     public void StartCalibration(System.Action onSuccess){
-        // The cursor stays visible in debug builds only. It is shown again when the calibration
-        // process ends.
-        if(!Debug.isDebugBuild)
-        {
-            Cursor.visible = false;
-        }
-
         // Starts calibration
         if(Singleton<ZingTobiiEyeTracker>.Instance.IsSetupAndNotReconnecting()){
             if(Singleton<ZingTobiiEyeTracker>.Instance.StartCalibration(tobii_enabled_eye_t.TOBII_ENABLED_EYE_BOTH)){
@@ -74,6 +67,13 @@ public class TobiiCalibrationManager : MonoBehaviour
                 calibrationSuccessful = false;
                 calibrationRunning = true;
                 calibrationAborting = false;
+
+                // The cursor is hidden in release builds only. It is shown again when the
+                // calibration process ends.
+                if(!Debug.isDebugBuild)
+                {
+                    Cursor.visible = false;
+                }
 
                 // start coroutine to even out calibration process 
                 StartCoroutine(CalibrationProcess(onSuccess));

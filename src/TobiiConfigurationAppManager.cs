@@ -123,9 +123,9 @@ public class TobiiConfigurationAppManager : MonoBehaviour
             string appInstallLocation = "/Applications/tobii_config.app";
             if (Directory.Exists(appInstallLocation))
             {
-                // Spaces and newlines are removed first so the key and string tags can be matched
+                // Spaces, tabs and newlines are removed first so the key and string tags can be matched
                 // as one run, whatever the plist's indentation.
-                Match versionMatch = Regex.Match(File.ReadAllText(appInstallLocation + "/Contents/Info.plist").Replace(" ", "").Replace("\n", ""), "<key>CFBundleShortVersionString</key><string>(.+?)</string>");
+                Match versionMatch = Regex.Match(File.ReadAllText(appInstallLocation + "/Contents/Info.plist").Replace(" ", "").Replace("\t", "").Replace("\n", ""), "<key>CFBundleShortVersionString</key><string>(.+?)</string>");
                 // Groups.Count is always at least 2 for this pattern, even when nothing matches.
                 // The empty-string test on the next line is what actually rejects a failed match.
                 if (versionMatch.Groups.Count > 0)

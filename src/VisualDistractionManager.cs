@@ -120,6 +120,9 @@ public class VisualDistractionManager : MonoBehaviour
             Setup(gazeStimulusPlayback);
         }
 
+        // A playback set on the component counts when none is passed.
+        gazeStimulusPlayback = gazeStimulusPlayback ?? this.gazeStimulusPlayback;
+
         started = true;
 
         VisualDistractionGenerationVersion versionData = GetVisualDistractionGenerationVersionData(version);

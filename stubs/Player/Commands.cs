@@ -77,7 +77,8 @@ public static class Commands
     {
         int dot = target.LastIndexOf('.');
         Component component = Find(target.Substring(0, dot));
-        object field = component.GetType().GetField(target.Substring(dot + 1), AnyInstance).GetValue(component);
+        FieldInfo info = component.GetType().GetField(target.Substring(dot + 1), AnyInstance);
+        object field = info.GetValue(component);
         if (field is TMP_InputField input)
         {
             input.ActivateInputField();
@@ -85,7 +86,8 @@ public static class Commands
         }
         else if (field is Toggle toggle) toggle.isOn = value == "on" || value == "true" || value == "1";
         else if (field is TMP_Dropdown dropdown) dropdown.value = int.Parse(value);
-        else throw new ArgumentException(target + " is not an input field, toggle or dropdown");
+        else if (field is string) info.SetValue(component, value);
+        else throw new ArgumentException(target + " is not an input field, toggle, dropdown or text");
     }
 
     // "path #N" is the N-th of several objects at that path (rows of a list), in the order show prints them.

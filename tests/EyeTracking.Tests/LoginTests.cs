@@ -1,3 +1,4 @@
+using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 using static UserHomeSteps;
@@ -19,21 +20,18 @@ public class LoginTests
     }
 
     [Fact]
-    public void RememberMeFillsTheFieldsAfterARestartUntilAFieldIsFocused()
+    public void RememberMeKeepsTheEmailButNeverStoresThePassword()
     {
         using var server = new TestServer();
         var player = new PlayerRun();
         player.Run(server.Url, "wait 2\ncall EyeTrackingSystemCheck.ForceSystemCheckTobiiConfigurationCertified\ncall EyeTrackingSystemCheck.GoToLoginScreen\n"
             + Login().Replace("call", "set EyeTrackingLogin.rememberMeObj on\ncall"), "--development");
-        string[] screens = Screens(player.Run(server.Url, "wait 2\nshow\nset EyeTrackingLogin.emailField mentor@example.test\nwait 0.1\nshow"));
+        Assert.DoesNotContain("Mentor#2026", File.ReadAllText(player.PrefsPath));
+        string[] screens = Screens(player.Run(server.Url, "wait 2\nshow\nset EyeTrackingLogin.passwordField Mentor#2026\nkey Return\nwait 1\nshow"));
         Assert.Contains("Login/emailField [input \"mentor@example.test\"]", screens[0]);
-        Assert.Contains("Login/passwordField [input \"Mentor#2026\"]", screens[0]);
+        Assert.Contains("Login/passwordField [input \"\"]", screens[0]);
         Assert.Contains("Login/rememberMeObj [x]", screens[0]);
-        Assert.Contains("Login/emailField [input \"\"]", screens[1]);
-        Assert.Contains("Login/rememberMeObj [ ]", screens[1]);
-        string restarted = Screens(player.Run(server.Url, "wait 2\nshow"))[0];
-        Assert.Contains("Login/passwordField [input \"\"]", restarted);
-        Assert.Contains("Login/rememberMeObj [ ]", restarted);
+        Assert.StartsWith("EyeTrackingSearchHub", screens[1]);
     }
 
     [Fact]
@@ -93,6 +91,8 @@ public class LoginTests
         string screen = Screens(new PlayerRun().Run(server.Url, Login() + "call EyeTrackingSearchHub.SearchForUser\nwait 0.5\n"
             + "set SearchEyeTrackingAccountsManager.searchKeywordInputField zzz\nkey Return\nwait 0.5\nshow", "--scene", "EyeTrackingLogin"))[0];
         Assert.Contains("pageNumbersText \"No search results found\"", screen);
+        Assert.DoesNotContain("pageLeftButton", screen);
+        Assert.DoesNotContain("pageRightButton", screen);
         Assert.DoesNotContain("SearchEyeTrackingAccountsEntry", screen);
     }
 

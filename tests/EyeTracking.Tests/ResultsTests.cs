@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -72,6 +73,14 @@ public class ResultsTests
             + "ResultsButton\nwait 0.5\nclick " + Files + "DataButton\nwait 1\nshow")[^1];
         Assert.Contains("Title \"DATA ACCESS\"", viewer);
         Assert.StartsWith("EyeTrackingUserHome", viewer);
+
+        // The report tool, given the saved data file, reports as the upload did.
+        Assessment saved;
+        lock (server.Store) saved = server.Store.Assessments.Values.First(a => a.RawName?.StartsWith("Graph-X") == true && a.ReportName != "");
+        string file = Path.Combine(Path.GetTempPath(), saved.RawName);
+        File.WriteAllText(file, saved.Files[saved.RawName]);
+        string report = new PlayerRun().Run(server.Url, $"set ReportFileGenerator.textFile {file}\ncall ReportFileGenerator.Start\nshow", "--scene", "ReportFileGenerator");
+        Assert.Contains("ReportFileGenerator/jsonField [input \"" + saved.Files[saved.ReportName] + "\"]", report);
     }
 
     [Fact]
