@@ -252,8 +252,8 @@ public class PerformanceDisplay : MonoBehaviour
 	private const float k_renderZValue = 0f;
 
 	/// <summary>
-	/// Hold the same values as the literal thresholds in AssessGraph, SetupShoot and the bar
-	/// colouring. Change both together, or the charts and the marks will disagree.
+	/// Thresholds shared by AssessGraph, SetupShoot and the bar colouring, so the charts and the
+	/// marks agree.
 	/// </summary>
 	public const float k_reactionGuessTolerance = 0.1f;
 
@@ -351,49 +351,49 @@ public class PerformanceDisplay : MonoBehaviour
 			}
 			m_displayObjects.Clear();
 		}
-		Line2D.Line2DPoint line2DPoint = new Line2D.Line2DPoint();
-		line2DPoint.pos = new Vector3((0f - m_currentMaxWidth) * 0.5f, 0f, 0f);
-		line2DPoint.width = 0.5f;
-		line2DPoint.color = Color.white;
-		m_targetLine.points.Add(line2DPoint);
-		Line2D.Line2DPoint line2DPoint2 = new Line2D.Line2DPoint();
-		line2DPoint2.pos = new Vector3(m_currentMaxWidth * 0.5f, m_previousYCoordinate, 0f);
-		line2DPoint2.width = 0.5f;
-		line2DPoint2.color = Color.white;
-		m_targetLine.points.Add(line2DPoint2);
+		Line2D.Line2DPoint startPoint = new Line2D.Line2DPoint();
+		startPoint.pos = new Vector3(-m_currentMaxWidth * 0.5f, 0f, 0f);
+		startPoint.width = 0.5f;
+		startPoint.color = Color.white;
+		m_targetLine.points.Add(startPoint);
+		Line2D.Line2DPoint endPoint = new Line2D.Line2DPoint();
+		endPoint.pos = new Vector3(m_currentMaxWidth * 0.5f, m_previousYCoordinate, 0f);
+		endPoint.width = 0.5f;
+		endPoint.color = Color.white;
+		m_targetLine.points.Add(endPoint);
 		for (int j = 0; j < 3; j++)
 		{
-			Line2D.Line2DPoint line2DPoint3 = new Line2D.Line2DPoint();
-			line2DPoint3.pos = new Vector3((0f - m_currentMaxWidth) * 0.5f, 0f, 0f);
-			line2DPoint3.width = 0.5f;
-			line2DPoint3.color = Color.white;
+			Line2D.Line2DPoint traceStartPoint = new Line2D.Line2DPoint();
+			traceStartPoint.pos = new Vector3(-m_currentMaxWidth * 0.5f, 0f, 0f);
+			traceStartPoint.width = 0.5f;
+			traceStartPoint.color = Color.white;
 			if (j == 0)
 			{
-				m_trackerLine.points.Add(line2DPoint3);
+				m_trackerLine.points.Add(traceStartPoint);
 			}
 			else if (j == 1)
 			{
-				m_trackerLineLeft.points.Add(line2DPoint3);
+				m_trackerLineLeft.points.Add(traceStartPoint);
 			}
 			else
 			{
-				m_trackerLineRight.points.Add(line2DPoint3);
+				m_trackerLineRight.points.Add(traceStartPoint);
 			}
-			Line2D.Line2DPoint line2DPoint4 = new Line2D.Line2DPoint();
-			line2DPoint4.pos = new Vector3(m_currentMaxWidth * 0.5f, m_previousYCoordinate, 0f);
-			line2DPoint4.width = 0.5f;
-			line2DPoint4.color = Color.white;
+			Line2D.Line2DPoint traceEndPoint = new Line2D.Line2DPoint();
+			traceEndPoint.pos = new Vector3(m_currentMaxWidth * 0.5f, m_previousYCoordinate, 0f);
+			traceEndPoint.width = 0.5f;
+			traceEndPoint.color = Color.white;
 			if (j == 0)
 			{
-				m_trackerLine.points.Add(line2DPoint4);
+				m_trackerLine.points.Add(traceEndPoint);
 			}
 			else if (j == 1)
 			{
-				m_trackerLineLeft.points.Add(line2DPoint4);
+				m_trackerLineLeft.points.Add(traceEndPoint);
 			}
 			else
 			{
-				m_trackerLineRight.points.Add(line2DPoint4);
+				m_trackerLineRight.points.Add(traceEndPoint);
 			}
 		}
 	}
@@ -497,8 +497,8 @@ public class PerformanceDisplay : MonoBehaviour
 			m_currentScroll = 0.5f;
 			// Maps scroll 0..1 to −1..1. At scroll 1 the root moves left by m_maxScrollX, which
 			// shows the end of the run.
-			float num = m_currentScroll * 2f - 1f;
-			m_root.localPosition = new Vector3(m_maxScrollX * (0f - num), 0f, 0f);
+			float scrollOffset = m_currentScroll * 2f - 1f;
+			m_root.localPosition = new Vector3(m_maxScrollX * -scrollOffset, 0f, 0f);
 			// Reset destroys the previous arrows and labels. It has to run before AssessGraph
 			// draws new ones, or the new ones would be destroyed too.
 			Reset(clearPointData: false);
@@ -579,19 +579,19 @@ public class PerformanceDisplay : MonoBehaviour
 				m_movementText[1].text = "";
 				break;
 			}
-			// Time axis labels for the visible slice. num3 is half the visible time span and num4
-			// is its centre. For a 10 s run at zoom 5, num3 is 1 s. At scroll 0.5 the centre is 8
-			// × 0.5 + 1 = 5 s, so the labels span 4 s to 6 s.
-			float num = m_maxWidth / m_currentMaxWidth;
-			float num2 = graphData.m_totalTime * 0.5f;
-			float num3 = (graphData.m_totalTime - num2) * num;
-			float num4 = (graphData.m_totalTime - num3 * 2f) * m_scrolling + num3;
-			float num5 = num4 - num3;
+			// Time axis labels for the visible slice. halfVisibleSpan is half the visible time span and
+			// visibleCentre is its centre. For a 10 s run at zoom 5, halfVisibleSpan is 1 s. At scroll
+			// 0.5 the centre is 8 × 0.5 + 1 = 5 s, so the labels span 4 s to 6 s.
+			float visibleFraction = m_maxWidth / m_currentMaxWidth;
+			float halfTotalTime = graphData.m_totalTime * 0.5f;
+			float halfVisibleSpan = (graphData.m_totalTime - halfTotalTime) * visibleFraction;
+			float visibleCentre = (graphData.m_totalTime - halfVisibleSpan * 2f) * m_scrolling + halfVisibleSpan;
+			float firstLabelTime = visibleCentre - halfVisibleSpan;
 			// Needs at least two labels, since the step divides by one less than the label count.
-			float num6 = (num4 + num3 - num5) / (float)(m_timeText.Length - 1);
+			float labelStep = (visibleCentre + halfVisibleSpan - firstLabelTime) / (m_timeText.Length - 1);
 			for (int i = 0; i < m_timeText.Length; i++)
 			{
-				m_timeText[i].text = (num6 * (float)i + num5).ToString("F2");
+				m_timeText[i].text = (labelStep * i + firstLabelTime).ToString("F2");
 			}
 			if (m_playbackMode && !m_isSmoothPursuitAssessment)
 			{
@@ -610,14 +610,14 @@ public class PerformanceDisplay : MonoBehaviour
 				for (int k = 1; k < graphData.m_targetPointData.Count; k++)
 				{
 					Vector2 graphCoordinates = GetGraphCoordinates((graphData.m_trackingType != PerformanceRecorder.TrackingType.XAxis) ? graphData.m_targetPointData[k].m_position.y : graphData.m_targetPointData[k].m_position.x, graphData.m_targetPointData[k].m_time);
-					GameObject gameObject = UnityEngine.Object.Instantiate(m_saccadeTextPrefab);
-					m_displayObjects.Add(gameObject);
-					gameObject.transform.SetParent(m_overallGraphScrollCanvas);
-					gameObject.transform.localPosition = new Vector3(graphCoordinates.x, graphCoordinates.y, 5f);
-					TextMeshProUGUI component = gameObject.GetComponent<TextMeshProUGUI>();
-					if ((bool)component)
+					GameObject saccadeNumber = UnityEngine.Object.Instantiate(m_saccadeTextPrefab);
+					m_displayObjects.Add(saccadeNumber);
+					saccadeNumber.transform.SetParent(m_overallGraphScrollCanvas);
+					saccadeNumber.transform.localPosition = new Vector3(graphCoordinates.x, graphCoordinates.y, 5f);
+					TextMeshProUGUI saccadeNumberText = saccadeNumber.GetComponent<TextMeshProUGUI>();
+					if (saccadeNumberText)
 					{
-						component.text = k.ToString();
+						saccadeNumberText.text = k.ToString();
 					}
 				}
 			}
@@ -639,24 +639,24 @@ public class PerformanceDisplay : MonoBehaviour
 				// SetDisplayType builds them before calling this.
 				for (int m = 0; m < PerformanceTracking.Instance.GetPerformanceStats().GetOverallTotal(assessDisplayType) - 1; m++)
 				{
-					GameObject gameObject2 = UnityEngine.Object.Instantiate(m_reactionGraphData.m_textObject);
-					TextMeshProUGUI component2 = gameObject2.GetComponent<TextMeshProUGUI>();
-					component2.rectTransform.SetParent(m_reactionGraphData.m_scrollCanvas);
-					component2.text = (m + 1).ToString();
-					gameObject2.transform.localPosition = new Vector3(m_reactionGraphObjects[m].transform.localPosition.x, -450f, 0f);
-					m_textObjects.Add(gameObject2);
+					GameObject barLabel = UnityEngine.Object.Instantiate(m_reactionGraphData.m_textObject);
+					TextMeshProUGUI barLabelText = barLabel.GetComponent<TextMeshProUGUI>();
+					barLabelText.rectTransform.SetParent(m_reactionGraphData.m_scrollCanvas);
+					barLabelText.text = (m + 1).ToString();
+					barLabel.transform.localPosition = new Vector3(m_reactionGraphObjects[m].transform.localPosition.x, -450f, 0f);
+					m_textObjects.Add(barLabel);
 				}
 			}
 			else if (m_displayType == DisplayType.AccuracyGraph)
 			{
 				for (int n = 0; n < PerformanceTracking.Instance.GetPerformanceStats().GetOverallTotal(assessDisplayType) - 1; n++)
 				{
-					GameObject gameObject3 = UnityEngine.Object.Instantiate(m_accuracyGraphData.m_textObject);
-					TextMeshProUGUI component3 = gameObject3.GetComponent<TextMeshProUGUI>();
-					component3.rectTransform.SetParent(m_accuracyGraphData.m_scrollCanvas);
-					component3.text = (n + 1).ToString();
-					gameObject3.transform.localPosition = new Vector3(m_accuracyGraphObjects[n].transform.localPosition.x, -450f, 0f);
-					m_textObjects.Add(gameObject3);
+					GameObject barLabel = UnityEngine.Object.Instantiate(m_accuracyGraphData.m_textObject);
+					TextMeshProUGUI barLabelText = barLabel.GetComponent<TextMeshProUGUI>();
+					barLabelText.rectTransform.SetParent(m_accuracyGraphData.m_scrollCanvas);
+					barLabelText.text = (n + 1).ToString();
+					barLabel.transform.localPosition = new Vector3(m_accuracyGraphObjects[n].transform.localPosition.x, -450f, 0f);
+					m_textObjects.Add(barLabel);
 				}
 			}
 			break;
@@ -685,13 +685,13 @@ public class PerformanceDisplay : MonoBehaviour
 			return;
 		}
 		PerformanceTracking.Instance.GetPerformanceStats().Reset(assessDisplayType);
-		float time = 0f;
-		float time2 = 0f;
-		float num = 0f;
-		float num2 = 0f;
-		float num3 = 0f;
-		bool flag = false;
-		List<PerformanceRecorder.GazeDataInfo> list = new List<PerformanceRecorder.GazeDataInfo>();
+		float windowStart = 0f;
+		float windowEnd = 0f;
+		float jumpStart = 0f;
+		float jumpEnd = 0f;
+		float previousTargetPosition = 0f;
+		bool saccadeSeen = false;
+		List<PerformanceRecorder.GazeDataInfo> reactionSamples = new List<PerformanceRecorder.GazeDataInfo>();
 		PerformanceRecorder.GraphData graphData = PerformanceTracking.Instance.GetPerformanceRecorder().GetGraphData();
 		List<PerformanceRecorder.GazeDataInfo> targetPointData = graphData.m_targetPointData;
 		PerformanceTracking.Instance.GetPerformanceStats().SetTotal(targetPointData.Count, assessDisplayType);
@@ -699,167 +699,162 @@ public class PerformanceDisplay : MonoBehaviour
 		// last window runs to the total time.
 		for (int i = 0; i < targetPointData.Count; i++)
 		{
-			time = targetPointData[i].m_time;
+			windowStart = targetPointData[i].m_time;
 			if (i + 1 == targetPointData.Count)
 			{
-				time2 = graphData.m_totalTime;
+				windowEnd = graphData.m_totalTime;
 			}
 			else
 			{
-				time2 = targetPointData[i + 1].m_time;
+				windowEnd = targetPointData[i + 1].m_time;
 			}
-			time2 = Mathf.Clamp(time2, 0f, graphData.m_totalTime);
+			windowEnd = Mathf.Clamp(windowEnd, 0f, graphData.m_totalTime);
 			// Every tracking type other than XAxis reads the y component.
-			num = ((graphData.m_trackingType != PerformanceRecorder.TrackingType.XAxis) ? targetPointData[i].m_position.y : targetPointData[i].m_position.x);
-			PerformanceRecorder.GazeDataInfo[] allDataWithinTimeRange = GetAllDataWithinTimeRange(time, time2, assessDisplayType);
+			jumpStart = ((graphData.m_trackingType != PerformanceRecorder.TrackingType.XAxis) ? targetPointData[i].m_position.y : targetPointData[i].m_position.x);
+			PerformanceRecorder.GazeDataInfo[] allDataWithinTimeRange = GetAllDataWithinTimeRange(windowStart, windowEnd, assessDisplayType);
 			// A target with no gaze samples in its window gets no reaction data and an empty entry
-			// in list, so list keeps one entry per target. The next window still measures from
-			// this target's position.
+			// in reactionSamples, so it keeps one entry per target. The next window still measures
+			// from this target's position.
 			if (allDataWithinTimeRange == null || allDataWithinTimeRange.Length == 0)
 			{
-				list.Add(default);
-				num3 = num;
+				reactionSamples.Add(default);
+				previousTargetPosition = jumpStart;
 				continue;
 			}
-			list.Add(allDataWithinTimeRange[0]);
+			reactionSamples.Add(allDataWithinTimeRange[0]);
 			for (int j = 0; j < allDataWithinTimeRange.Length; j++)
 			{
-				float num4 = ((graphData.m_trackingType != PerformanceRecorder.TrackingType.XAxis) ? allDataWithinTimeRange[j].m_position.y : allDataWithinTimeRange[j].m_position.x);
+				float gazePosition = ((graphData.m_trackingType != PerformanceRecorder.TrackingType.XAxis) ? allDataWithinTimeRange[j].m_position.y : allDataWithinTimeRange[j].m_position.x);
 				// The reaction is the first sample that has moved more than 0.1 away from the
 				// previous target's position. Samples still near the old target are skipped.
-				if (!(Mathf.Abs(num4 - num3) > 0.1f))
+				if (!(Mathf.Abs(gazePosition - previousTargetPosition) > k_reactionMovementTolerance))
 				{
 					continue;
 				}
 				// The entry for this target is replaced by a new GazeDataInfo built from the
 				// reacting sample.
-				List<PerformanceRecorder.GazeDataInfo> list2 = list;
-				int index = list.Count - 1;
-				PerformanceRecorder.GazeDataInfo gazeDataInfo = allDataWithinTimeRange[j];
-				list2[index] = new PerformanceRecorder.GazeDataInfo(gazeDataInfo.m_position, gazeDataInfo.m_time);
+				reactionSamples[reactionSamples.Count - 1] = new PerformanceRecorder.GazeDataInfo(allDataWithinTimeRange[j].m_position, allDataWithinTimeRange[j].m_time);
 				// Latency from target onset, in seconds. For example, a target at 2.00 s with the
 				// first moving sample at 2.35 s gives 0.35, which is slow.
-				float num5 = allDataWithinTimeRange[j].m_time - time;
-				if (num5 > 0.3f)
+				float latency = allDataWithinTimeRange[j].m_time - windowStart;
+				if (latency > k_reactionTimeToleranceSlow)
 				{
 					PerformanceTracking.Instance.GetPerformanceStats().SetSlowReaction(i, assessDisplayType, true);
-					PerformanceTracking.Instance.GetPerformanceStats().SetReactionSpeed(i, num5, assessDisplayType);
+					PerformanceTracking.Instance.GetPerformanceStats().SetReactionSpeed(i, latency, assessDisplayType);
 					if (renderGraph)
 					{
-						CreateArrow(time, num4, allDataWithinTimeRange[j].m_time, ref m_reactionLine);
+						CreateArrow(windowStart, gazePosition, allDataWithinTimeRange[j].m_time, ref m_reactionLine);
 					}
 					break;
 				}
-				if (num5 < 0.1f)
+				if (latency < k_reactionGuessTolerance)
 				{
 					// A sample at the same instant as the target onset is not taken as a pre-empt.
 					// The scan for this target stops here.
-					if (Mathf.Approximately(time, allDataWithinTimeRange[j].m_time))
+					if (Mathf.Approximately(windowStart, allDataWithinTimeRange[j].m_time))
 					{
 						break;
 					}
-					PerformanceTracking.Instance.GetPerformanceStats().SetReactionSpeed(i, num5, assessDisplayType);
+					PerformanceTracking.Instance.GetPerformanceStats().SetReactionSpeed(i, latency, assessDisplayType);
 					PerformanceTracking.Instance.GetPerformanceStats().SetPreEmpt(i, assessDisplayType);
 					if (renderGraph)
 					{
-						CreateArrow(time, num4, allDataWithinTimeRange[j].m_time, ref m_preEmptLine, isPreEmpt: true);
+						CreateArrow(windowStart, gazePosition, allDataWithinTimeRange[j].m_time, ref m_preEmptLine, isPreEmpt: true);
 					}
 					break;
 				}
-				PerformanceTracking.Instance.GetPerformanceStats().SetReactionSpeed(i, num5, assessDisplayType);
+				PerformanceTracking.Instance.GetPerformanceStats().SetReactionSpeed(i, latency, assessDisplayType);
 				if (renderGraph)
 				{
-					CreateArrow(time, num4, allDataWithinTimeRange[j].m_time, ref m_reactionLine);
+					CreateArrow(windowStart, gazePosition, allDataWithinTimeRange[j].m_time, ref m_reactionLine);
 				}
 				break;
 			}
 			// The window for the next target measures movement away from this target's position.
-			num3 = num;
+			previousTargetPosition = jumpStart;
 		}
-		// list holds one entry per target, so this bound is the target count.
-		for (int k = 0; k < targetPointData.Count && k < list.Count; k++)
+		// reactionSamples holds one entry per target, so this bound is the target count.
+		for (int k = 0; k < targetPointData.Count && k < reactionSamples.Count; k++)
 		{
-			flag = false;
+			saccadeSeen = false;
 			// The first target is treated as a jump from position 0.
 			if (k == 0)
 			{
-				num = 0f;
+				jumpStart = 0f;
 			}
 			else
 			{
-				num = ((graphData.m_trackingType != PerformanceRecorder.TrackingType.XAxis) ? targetPointData[k - 1].m_position.y : targetPointData[k - 1].m_position.x);
+				jumpStart = ((graphData.m_trackingType != PerformanceRecorder.TrackingType.XAxis) ? targetPointData[k - 1].m_position.y : targetPointData[k - 1].m_position.x);
 			}
-			num2 = ((graphData.m_trackingType != PerformanceRecorder.TrackingType.XAxis) ? targetPointData[k].m_position.y : targetPointData[k].m_position.x);
-			time = targetPointData[k].m_time;
+			jumpEnd = ((graphData.m_trackingType != PerformanceRecorder.TrackingType.XAxis) ? targetPointData[k].m_position.y : targetPointData[k].m_position.x);
+			windowStart = targetPointData[k].m_time;
 			if (k + 1 == targetPointData.Count)
 			{
-				time2 = graphData.m_totalTime;
+				windowEnd = graphData.m_totalTime;
 			}
 			else
 			{
-				time2 = targetPointData[k + 1].m_time;
+				windowEnd = targetPointData[k + 1].m_time;
 			}
 			// Second pass: finds where the gaze settled after each jump, and finds gaze that
 			// reached the target and then left it early.
-			PerformanceRecorder.GazeDataInfo[] allDataWithinTimeRange2 = GetAllDataWithinTimeRange(time, time2, assessDisplayType);
-			int num6 = -1;
+			PerformanceRecorder.GazeDataInfo[] windowData = GetAllDataWithinTimeRange(windowStart, windowEnd, assessDisplayType);
+			int fixationStartIndex = -1;
 			float shootStartPos = 0f;
-			int num7 = -1;
-			float num8 = 0f;
-			float num9 = 0f;
-			for (int l = 0; l < allDataWithinTimeRange2.Length; l++)
+			int onTargetIndex = -1;
+			float onTargetPosition = 0f;
+			float onTargetTime = 0f;
+			for (int l = 0; l < windowData.Length; l++)
 			{
-				float num10 = ((graphData.m_trackingType != PerformanceRecorder.TrackingType.XAxis) ? allDataWithinTimeRange2[l].m_position.y : allDataWithinTimeRange2[l].m_position.x);
-				PerformanceRecorder.GazeDataInfo gazeDataInfo2 = allDataWithinTimeRange2[l];
-				float num11 = Mathf.Abs(num10 - num2);
-				if (l < allDataWithinTimeRange2.Length - 1)
+				float gazePosition = ((graphData.m_trackingType != PerformanceRecorder.TrackingType.XAxis) ? windowData[l].m_position.y : windowData[l].m_position.x);
+				float distanceFromTarget = Mathf.Abs(gazePosition - jumpEnd);
+				if (l < windowData.Length - 1)
 				{
-					float num12 = ((graphData.m_trackingType != PerformanceRecorder.TrackingType.XAxis) ? allDataWithinTimeRange2[l + 1].m_position.y : allDataWithinTimeRange2[l + 1].m_position.x);
-					PerformanceRecorder.GazeDataInfo gazeDataInfo3 = allDataWithinTimeRange2[l + 1];
+					float nextGazePosition = ((graphData.m_trackingType != PerformanceRecorder.TrackingType.XAxis) ? windowData[l + 1].m_position.y : windowData[l + 1].m_position.x);
 					// Step between consecutive samples. Steps above 0.3 mean a saccade is under
 					// way. Steps under 0.08 mean the eye has settled.
-					float num13 = Mathf.Abs(num10 - num12);
+					float step = Mathf.Abs(gazePosition - nextGazePosition);
 					// Once a saccade has been seen, the first still step marks the start of a
 					// fixation. Its position is the landing point handed to SetupShoot.
-					if (flag && num13 < 0.08f)
+					if (saccadeSeen && step < k_shootMovementTolerance)
 					{
-						if (num6 == -1)
+						if (fixationStartIndex == -1)
 						{
-							num6 = l;
-							shootStartPos = num10;
+							fixationStartIndex = l;
+							shootStartPos = gazePosition;
 						}
 					}
 					else
 					{
-						if (!flag && num13 > 0.3f)
+						if (!saccadeSeen && step > k_allowShootTolerance)
 						{
-							flag = true;
+							saccadeSeen = true;
 						}
 						// Movement has resumed after a fixation, so that fixation ends here and is
 						// classified.
-						if (num6 != -1)
+						if (fixationStartIndex != -1)
 						{
-							bool preEmpttDetected = PerformanceTracking.Instance.GetPerformanceStats().GetPreemptsBooleanList(assessDisplayType)[k];
-							SetupShoot(ref allDataWithinTimeRange2, l, num6, num, num2, time, time2, shootStartPos, k, renderGraph, preEmpttDetected, assessDisplayType);
-							num6 = -1;
+							bool preEmptDetected = PerformanceTracking.Instance.GetPerformanceStats().GetPreemptsBooleanList(assessDisplayType)[k];
+							SetupShoot(ref windowData, l, fixationStartIndex, jumpStart, jumpEnd, windowStart, windowEnd, shootStartPos, k, renderGraph, preEmptDetected, assessDisplayType);
+							fixationStartIndex = -1;
 						}
 					}
 				}
 				// Pre-empt check: the gaze first has to come within 0.05 of the target.
-				if (num7 == -1)
+				if (onTargetIndex == -1)
 				{
-					if (num11 < 0.05f)
+					if (distanceFromTarget < k_preEmptMinTolerance)
 					{
-						num7 = l;
-						num8 = num10;
-						num9 = allDataWithinTimeRange2[l].m_time;
+						onTargetIndex = l;
+						onTargetPosition = gazePosition;
+						onTargetTime = windowData[l].m_time;
 					}
 				}
 				else
 				{
 					// After reaching the target, a move more than 0.4 away within the same window
 					// is taken as anticipating the next target.
-					if (!(num11 > 0.4f))
+					if (!(distanceFromTarget > k_preEmptEarlyDetection))
 					{
 						continue;
 					}
@@ -875,18 +870,18 @@ public class PerformanceDisplay : MonoBehaviour
 						}
 						if (renderGraph)
 						{
-							CreateArrow(num9, num8, time2, ref m_preEmptLine, isPreEmpt: true);
+							CreateArrow(onTargetTime, onTargetPosition, windowEnd, ref m_preEmptLine, isPreEmpt: true);
 						}
 					}
 					// Clearing this lets the check start again for a later return to the target.
-					num7 = -1;
+					onTargetIndex = -1;
 				}
 			}
 			// A fixation still open when the window ends is classified against the last sample.
-			if (num6 != -1)
+			if (fixationStartIndex != -1)
 			{
-				bool preEmpttDetected2 = PerformanceTracking.Instance.GetPerformanceStats().GetPreemptsBooleanList(assessDisplayType)[k];
-				SetupShoot(ref allDataWithinTimeRange2, allDataWithinTimeRange2.Length - 1, num6, num, num2, time, time2, shootStartPos, k, renderGraph, preEmpttDetected2, assessDisplayType);
+				bool preEmptDetectedAtWindowEnd = PerformanceTracking.Instance.GetPerformanceStats().GetPreemptsBooleanList(assessDisplayType)[k];
+				SetupShoot(ref windowData, windowData.Length - 1, fixationStartIndex, jumpStart, jumpEnd, windowStart, windowEnd, shootStartPos, k, renderGraph, preEmptDetectedAtWindowEnd, assessDisplayType);
 			}
 		}
 	}
@@ -896,33 +891,30 @@ public class PerformanceDisplay : MonoBehaviour
 	/// draws its marks. Returns true only when one is recorded. A target already marked as a
 	/// pre-empt is never classified.
 	/// </summary>
-	private bool SetupShoot(ref PerformanceRecorder.GazeDataInfo[] data, int dataIndex, int shootIndex, float startPosition1, float startPosition2, float timeRange1, float timeRange2, float shootStartPos, int targetIndex, bool renderGraph, bool preEmpttDetected, AssessType assessDisplayType)
+	private bool SetupShoot(ref PerformanceRecorder.GazeDataInfo[] data, int dataIndex, int shootIndex, float startPosition1, float startPosition2, float timeRange1, float timeRange2, float shootStartPos, int targetIndex, bool renderGraph, bool preEmptDetected, AssessType assessDisplayType)
 	{
-		if (preEmpttDetected)
+		if (preEmptDetected)
 		{
 			return false;
 		}
 		ShootType shootType = ShootType.Overshoot;
-		PerformanceRecorder.GazeDataInfo gazeDataInfo = data[dataIndex - 1];
-		PerformanceRecorder.GazeDataInfo gazeDataInfo2 = data[shootIndex];
 		// Signed amplitude of the jump, from the previous target to the current target.
-		float num = startPosition2 - startPosition1;
+		float amplitude = startPosition2 - startPosition1;
 		// Gain is how far along the jump the eye settled. With the previous target at 0, the
 		// target at 0.5 and the eye settling at 0.6, the gain is 1.2. Settling at 0.3 gives 0.6.
-		float num2 = (shootStartPos - startPosition1) / num;
+		float gain = (shootStartPos - startPosition1) / amplitude;
 		// With no jump the division above yields infinity or NaN. That result is replaced by a
 		// neutral gain of 1.
-		if (Mathf.Approximately(num, 0f))
+		if (Mathf.Approximately(amplitude, 0f))
 		{
-			num2 = 1f;
+			gain = 1f;
 		}
-		bool flag = startPosition2 - startPosition1 < 0f;
-		float num3 = shootStartPos - startPosition2;
-		float num4 = 0f;
-		float num5 = Mathf.Abs(((PerformanceTracking.Instance.GetPerformanceRecorder().GetGraphData().m_trackingType != PerformanceRecorder.TrackingType.XAxis) ? data[dataIndex].m_position.y : data[dataIndex].m_position.x) - shootStartPos);
+		bool movingBackward = startPosition2 - startPosition1 < 0f;
+		float landingOffset = shootStartPos - startPosition2;
+		float arrowStartHeight = 0f;
 		// True when the landing lies past the target in the direction of travel. Only that case
 		// can become an overshoot. Every other landing goes to the undershoot branch.
-		if ((flag && num3 < 0f) || (!flag && num3 > 0f))
+		if ((movingBackward && landingOffset < 0f) || (!movingBackward && landingOffset > 0f))
 		{
 			// Only the first overshoot or undershoot per target is kept. Later fixations in the
 			// same window return here without changing anything.
@@ -932,16 +924,16 @@ public class PerformanceDisplay : MonoBehaviour
 			}
 			// A landing past the target that is still under 1.1 of the amplitude counts as
 			// accurate. Only its gain is stored.
-			if (num2 < 1.1f)
+			if (gain < k_overshootMovementTolerance)
 			{
-				PerformanceTracking.Instance.GetPerformanceStats().SetAccuracy(targetIndex, num2, assessDisplayType);
+				PerformanceTracking.Instance.GetPerformanceStats().SetAccuracy(targetIndex, gain, assessDisplayType);
 				return false;
 			}
-			PerformanceTracking.Instance.GetPerformanceStats().SetOverShoot(targetIndex, num2, assessDisplayType);
+			PerformanceTracking.Instance.GetPerformanceStats().SetOverShoot(targetIndex, gain, assessDisplayType);
 			// Sign of the landing relative to the target. It is passed as the arrow's starting
 			// height, so the arrow drops from the graph's top or bottom edge onto the landing
 			// point.
-			num4 = ((!(num3 < 0f)) ? 1 : (-1));
+			arrowStartHeight = ((!(landingOffset < 0f)) ? 1 : (-1));
 			shootType = ShootType.Overshoot;
 		}
 		else
@@ -951,33 +943,33 @@ public class PerformanceDisplay : MonoBehaviour
 				return false;
 			}
 			// A landing short of the target but above 0.75 of the amplitude counts as accurate.
-			if (num2 > 0.75f)
+			if (gain > k_undershootMovementTolerance)
 			{
-				PerformanceTracking.Instance.GetPerformanceStats().SetAccuracy(targetIndex, num2, assessDisplayType);
+				PerformanceTracking.Instance.GetPerformanceStats().SetAccuracy(targetIndex, gain, assessDisplayType);
 				return false;
 			}
-			PerformanceTracking.Instance.GetPerformanceStats().SetUnderShoot(targetIndex, num2, assessDisplayType);
-			num4 = ((!(num3 < 0f)) ? 1 : (-1));
+			PerformanceTracking.Instance.GetPerformanceStats().SetUnderShoot(targetIndex, gain, assessDisplayType);
+			arrowStartHeight = ((!(landingOffset < 0f)) ? 1 : (-1));
 			shootType = ShootType.Undershoot;
 		}
 		if (renderGraph)
 		{
-			CreateShootLine(data[shootIndex].m_time, num4, shootStartPos, shootType);
+			CreateShootLine(data[shootIndex].m_time, arrowStartHeight, shootStartPos, shootType);
 		}
 		// The threshold line sits at the previous target plus 1.1 or 0.75 of the amplitude. These
 		// are the same factors as the tests above, so the drawn line marks the exact cut-off used.
-		float num6 = startPosition1;
+		float thresholdPosition = startPosition1;
 		if (shootType == ShootType.Overshoot)
 		{
-			num6 += num * 1.1f;
+			thresholdPosition += amplitude * k_overshootMovementTolerance;
 		}
 		else if (shootType == ShootType.Undershoot)
 		{
-			num6 += num * 0.75f;
+			thresholdPosition += amplitude * k_undershootMovementTolerance;
 		}
 		if (renderGraph)
 		{
-			CreateThresholdLine(timeRange1, timeRange2, num6, shootType);
+			CreateThresholdLine(timeRange1, timeRange2, thresholdPosition, shootType);
 		}
 		shootIndex = -1;
 		return true;
@@ -985,15 +977,14 @@ public class PerformanceDisplay : MonoBehaviour
 
 	public Vector2 GetGraphCoordinates(float pos, float time)
 	{
-		float num = 0f;
 		PerformanceRecorder.GraphData graphData = PerformanceTracking.Instance.GetPerformanceRecorder().GetGraphData();
 		// Every tracking type maps pos the same way, with pos 1 at half the graph height. With the
 		// default height of 800, pos 0.5 plots at y 200.
-		num = ((graphData.m_trackingType != PerformanceRecorder.TrackingType.XAxis) ? ((graphData.m_trackingType != PerformanceRecorder.TrackingType.YAxis) ? (pos * (m_maxHeight * 0.5f)) : (pos * (m_maxHeight * 0.5f))) : (pos * (m_maxHeight * 0.5f)));
+		float y = ((graphData.m_trackingType != PerformanceRecorder.TrackingType.XAxis) ? ((graphData.m_trackingType != PerformanceRecorder.TrackingType.YAxis) ? (pos * (m_maxHeight * 0.5f)) : (pos * (m_maxHeight * 0.5f))) : (pos * (m_maxHeight * 0.5f)));
 		// Time 0 maps to the left edge and total time maps to the right edge of the zoomed width.
 		// With a width of 1600 at zoom 3 (4800 wide), the midpoint of the run is at x 0 and the
 		// end is at x 2400.
-		return new Vector2((time / graphData.m_totalTime * 2f - 1f) * (m_currentMaxWidth * 0.5f), num);
+		return new Vector2((time / graphData.m_totalTime * 2f - 1f) * (m_currentMaxWidth * 0.5f), y);
 	}
 
 	/// <summary>
@@ -1002,65 +993,63 @@ public class PerformanceDisplay : MonoBehaviour
 	/// </summary>
 	private void CreateArrow(float startTime, float pos, float time, ref GameObject reactionLine, bool isPreEmpt = false)
 	{
-		Vector2 zero = Vector2.zero;
-		Vector2 zero2 = Vector2.zero;
-		zero = GetGraphCoordinates(pos, startTime);
-		zero2 = GetGraphCoordinates(pos, time);
-		GameObject item = UnityEngine.Object.Instantiate(reactionLine);
-		m_displayObjects.Add(item);
+		Vector2 start = GetGraphCoordinates(pos, startTime);
+		Vector2 end = GetGraphCoordinates(pos, time);
+		GameObject arrow = UnityEngine.Object.Instantiate(reactionLine);
+		m_displayObjects.Add(arrow);
 		if (!isPreEmpt)
 		{
-			item.transform.SetParent(m_reactionRoot);
+			arrow.transform.SetParent(m_reactionRoot);
 		}
 		else
 		{
-			item.transform.SetParent(m_preEmptRoot);
+			arrow.transform.SetParent(m_preEmptRoot);
 		}
-		item.transform.localScale = Vector3.one;
-		item.transform.position = Vector3.zero;
-		item.transform.localPosition = Vector3.zero;
-		Line2D.Line2DRenderer component = item.GetComponent<Line2D.Line2DRenderer>();
-		component.useWorldSpace = false;
-		component.points.Clear();
-		Line2D.Line2DPoint line2DPoint = new Line2D.Line2DPoint();
-		line2DPoint.pos = new Vector3(zero.x, zero.y, 0f);
-		line2DPoint.width = 0.5f;
-		line2DPoint.color = Color.white;
-		component.points.Add(line2DPoint);
-		Line2D.Line2DPoint line2DPoint2 = new Line2D.Line2DPoint();
-		line2DPoint2.pos = new Vector3(zero2.x, zero2.y, 0f);
-		line2DPoint2.width = 0.5f;
-		line2DPoint2.color = Color.white;
-		component.points.Add(line2DPoint2);
-		Vector3 vector = new Vector3(zero2.x, zero2.y, 0f);
-		Vector3 lhs = vector - new Vector3(zero.x, zero.y, 0f);
-		Vector3 normalized = lhs.normalized;
+		arrow.transform.localScale = Vector3.one;
+		arrow.transform.position = Vector3.zero;
+		arrow.transform.localPosition = Vector3.zero;
+		Line2D.Line2DRenderer lineRenderer = arrow.GetComponent<Line2D.Line2DRenderer>();
+		lineRenderer.useWorldSpace = false;
+		lineRenderer.points.Clear();
+		Line2D.Line2DPoint startPoint = new Line2D.Line2DPoint();
+		startPoint.pos = new Vector3(start.x, start.y, 0f);
+		startPoint.width = 0.5f;
+		startPoint.color = Color.white;
+		lineRenderer.points.Add(startPoint);
+		Line2D.Line2DPoint endPoint = new Line2D.Line2DPoint();
+		endPoint.pos = new Vector3(end.x, end.y, 0f);
+		endPoint.width = 0.5f;
+		endPoint.color = Color.white;
+		lineRenderer.points.Add(endPoint);
+		Vector3 tip = new Vector3(end.x, end.y, 0f);
+		Vector3 shaft = tip - new Vector3(start.x, start.y, 0f);
+		Vector3 direction = shaft.normalized;
 		// Perpendicular to the shaft within the graph plane, used to spread the two barbs.
-		Vector3 vector2 = Vector3.Cross(normalized, -Vector3.forward);
-		Vector3 vector3 = vector - normalized * 10.5f + vector2 * 10.5f;
-		Vector3 vector4 = vector - normalized * 10.5f - vector2 * 10.5f;
+		Vector3 perpendicular = Vector3.Cross(direction, -Vector3.forward);
+		Vector3 barb1 = tip - direction * 10.5f + perpendicular * 10.5f;
+		Vector3 barb2 = tip - direction * 10.5f - perpendicular * 10.5f;
 		// The line is one polyline, so the head is drawn by returning to the tip between the two
 		// barbs.
-		Line2D.Line2DPoint line2DPoint3 = new Line2D.Line2DPoint();
-		line2DPoint3.pos = new Vector3(vector.x, vector.y, 0f);
-		line2DPoint3.width = 0.5f;
-		line2DPoint3.color = Color.white;
-		component.points.Add(line2DPoint3);
-		Line2D.Line2DPoint line2DPoint4 = new Line2D.Line2DPoint();
-		line2DPoint4.pos = new Vector3(vector3.x, vector3.y, 0f);
-		line2DPoint4.width = 0.5f;
-		line2DPoint4.color = Color.white;
-		component.points.Add(line2DPoint4);
-		Line2D.Line2DPoint line2DPoint5 = new Line2D.Line2DPoint();
-		line2DPoint5.pos = new Vector3(vector.x, vector.y, 0f);
-		line2DPoint5.width = 0.5f;
-		line2DPoint5.color = Color.white;
-		component.points.Add(line2DPoint5);
-		Line2D.Line2DPoint line2DPoint6 = new Line2D.Line2DPoint();
-		line2DPoint6.pos = new Vector3(vector4.x, vector4.y, 0f);
-		line2DPoint6.width = 0.5f;
-		line2DPoint6.color = Color.white;
-		component.points.Add(line2DPoint6);
+		Line2D.Line2DPoint tipPoint = new Line2D.Line2DPoint();
+		tipPoint.pos = new Vector3(tip.x, tip.y, 0f);
+		tipPoint.width = 0.5f;
+		tipPoint.color = Color.white;
+		lineRenderer.points.Add(tipPoint);
+		Line2D.Line2DPoint barb1Point = new Line2D.Line2DPoint();
+		barb1Point.pos = new Vector3(barb1.x, barb1.y, 0f);
+		barb1Point.width = 0.5f;
+		barb1Point.color = Color.white;
+		lineRenderer.points.Add(barb1Point);
+		Line2D.Line2DPoint tipReturnPoint = new Line2D.Line2DPoint();
+		tipReturnPoint.pos = new Vector3(tip.x, tip.y, 0f);
+		tipReturnPoint.width = 0.5f;
+		tipReturnPoint.color = Color.white;
+		lineRenderer.points.Add(tipReturnPoint);
+		Line2D.Line2DPoint barb2Point = new Line2D.Line2DPoint();
+		barb2Point.pos = new Vector3(barb2.x, barb2.y, 0f);
+		barb2Point.width = 0.5f;
+		barb2Point.color = Color.white;
+		lineRenderer.points.Add(barb2Point);
 	}
 
 	/// <summary>
@@ -1068,67 +1057,65 @@ public class PerformanceDisplay : MonoBehaviour
 	/// </summary>
 	private void CreateShootLine(float startTime, float startPos, float pos, ShootType shootType)
 	{
-		Vector2 zero = Vector2.zero;
-		Vector2 zero2 = Vector2.zero;
-		zero = GetGraphCoordinates(startPos, startTime);
-		zero2 = GetGraphCoordinates(pos, startTime);
-		GameObject gameObject = null;
+		Vector2 start = GetGraphCoordinates(startPos, startTime);
+		Vector2 end = GetGraphCoordinates(pos, startTime);
+		GameObject linePrefab = null;
 		Transform parent = null;
 		if (shootType == ShootType.Undershoot)
 		{
-			gameObject = m_undershootLine;
+			linePrefab = m_undershootLine;
 			parent = m_undershootRoot;
 		}
 		else if (shootType == ShootType.Overshoot)
 		{
-			gameObject = m_overshootLine;
+			linePrefab = m_overshootLine;
 			parent = m_overshootRoot;
 		}
-		GameObject item = UnityEngine.Object.Instantiate(gameObject);
-		m_displayObjects.Add(item);
-		item.transform.SetParent(parent);
-		item.transform.position = Vector3.zero;
-		item.transform.localPosition = Vector3.zero;
-		item.transform.localScale = Vector3.one;
-		Line2D.Line2DRenderer component = item.GetComponent<Line2D.Line2DRenderer>();
-		component.useWorldSpace = false;
-		component.points.Clear();
-		Line2D.Line2DPoint line2DPoint = new Line2D.Line2DPoint();
-		line2DPoint.pos = new Vector3(zero.x, zero.y, 0f);
-		line2DPoint.width = 0.5f;
-		line2DPoint.color = Color.white;
-		component.points.Add(line2DPoint);
-		Line2D.Line2DPoint line2DPoint2 = new Line2D.Line2DPoint();
-		line2DPoint2.pos = new Vector3(zero2.x, zero2.y, 0f);
-		line2DPoint2.width = 0.5f;
-		line2DPoint2.color = Color.white;
-		component.points.Add(line2DPoint2);
-		Vector3 vector = new Vector3(zero2.x, zero2.y, 0f);
-		Vector3 lhs = vector - new Vector3(zero.x, zero.y, 0f);
-		Vector3 normalized = lhs.normalized;
-		Vector3 vector2 = Vector3.Cross(normalized, -Vector3.forward);
-		Vector3 vector3 = vector - normalized * 10.5f + vector2 * 10.5f;
-		Vector3 vector4 = vector - normalized * 10.5f - vector2 * 10.5f;
-		Line2D.Line2DPoint line2DPoint3 = new Line2D.Line2DPoint();
-		line2DPoint3.pos = new Vector3(vector.x, vector.y, 0f);
-		line2DPoint3.width = 0.5f;
-		line2DPoint3.color = Color.white;
-		component.points.Add(line2DPoint3);
-		Line2D.Line2DPoint line2DPoint4 = new Line2D.Line2DPoint();
-		line2DPoint4.pos = new Vector3(vector3.x, vector3.y, 0f);
-		line2DPoint4.width = 0.5f;
-		line2DPoint4.color = Color.white;
-		component.points.Add(line2DPoint4);
-		Line2D.Line2DPoint line2DPoint5 = new Line2D.Line2DPoint();
-		line2DPoint5.pos = new Vector3(vector.x, vector.y, 0f);
-		line2DPoint5.width = 0.5f;
-		line2DPoint5.color = Color.white;
-		component.points.Add(line2DPoint5);
-		Line2D.Line2DPoint line2DPoint6 = new Line2D.Line2DPoint();
-		line2DPoint6.pos = new Vector3(vector4.x, vector4.y, 0f);
-		line2DPoint6.width = 0.5f;
-		line2DPoint6.color = Color.white;
-		component.points.Add(line2DPoint6);
+		GameObject arrow = UnityEngine.Object.Instantiate(linePrefab);
+		m_displayObjects.Add(arrow);
+		arrow.transform.SetParent(parent);
+		arrow.transform.position = Vector3.zero;
+		arrow.transform.localPosition = Vector3.zero;
+		arrow.transform.localScale = Vector3.one;
+		Line2D.Line2DRenderer lineRenderer = arrow.GetComponent<Line2D.Line2DRenderer>();
+		lineRenderer.useWorldSpace = false;
+		lineRenderer.points.Clear();
+		Line2D.Line2DPoint startPoint = new Line2D.Line2DPoint();
+		startPoint.pos = new Vector3(start.x, start.y, 0f);
+		startPoint.width = 0.5f;
+		startPoint.color = Color.white;
+		lineRenderer.points.Add(startPoint);
+		Line2D.Line2DPoint endPoint = new Line2D.Line2DPoint();
+		endPoint.pos = new Vector3(end.x, end.y, 0f);
+		endPoint.width = 0.5f;
+		endPoint.color = Color.white;
+		lineRenderer.points.Add(endPoint);
+		Vector3 tip = new Vector3(end.x, end.y, 0f);
+		Vector3 shaft = tip - new Vector3(start.x, start.y, 0f);
+		Vector3 direction = shaft.normalized;
+		Vector3 perpendicular = Vector3.Cross(direction, -Vector3.forward);
+		Vector3 barb1 = tip - direction * 10.5f + perpendicular * 10.5f;
+		Vector3 barb2 = tip - direction * 10.5f - perpendicular * 10.5f;
+		Line2D.Line2DPoint tipPoint = new Line2D.Line2DPoint();
+		tipPoint.pos = new Vector3(tip.x, tip.y, 0f);
+		tipPoint.width = 0.5f;
+		tipPoint.color = Color.white;
+		lineRenderer.points.Add(tipPoint);
+		Line2D.Line2DPoint barb1Point = new Line2D.Line2DPoint();
+		barb1Point.pos = new Vector3(barb1.x, barb1.y, 0f);
+		barb1Point.width = 0.5f;
+		barb1Point.color = Color.white;
+		lineRenderer.points.Add(barb1Point);
+		Line2D.Line2DPoint tipReturnPoint = new Line2D.Line2DPoint();
+		tipReturnPoint.pos = new Vector3(tip.x, tip.y, 0f);
+		tipReturnPoint.width = 0.5f;
+		tipReturnPoint.color = Color.white;
+		lineRenderer.points.Add(tipReturnPoint);
+		Line2D.Line2DPoint barb2Point = new Line2D.Line2DPoint();
+		barb2Point.pos = new Vector3(barb2.x, barb2.y, 0f);
+		barb2Point.width = 0.5f;
+		barb2Point.color = Color.white;
+		lineRenderer.points.Add(barb2Point);
 	}
 
 	/// <summary>
@@ -1136,66 +1123,66 @@ public class PerformanceDisplay : MonoBehaviour
 	/// </summary>
 	private void CreateThresholdLine(float timeRange1, float timeRange2, float pos, ShootType shootType)
 	{
-		Vector2 graphCoordinates = GetGraphCoordinates(pos, timeRange1);
-		Vector2 graphCoordinates2 = GetGraphCoordinates(pos, timeRange2);
-		GameObject gameObject = null;
+		Vector2 start = GetGraphCoordinates(pos, timeRange1);
+		Vector2 end = GetGraphCoordinates(pos, timeRange2);
+		GameObject linePrefab = null;
 		Transform parent = m_thresholdRoot;
 		if (shootType == ShootType.Undershoot)
 		{
-			gameObject = m_undershootThresholdLine;
+			linePrefab = m_undershootThresholdLine;
 		}
 		else if (shootType == ShootType.Overshoot)
 		{
-			gameObject = m_overshootThresholdLine;
+			linePrefab = m_overshootThresholdLine;
 		}
-		GameObject item = UnityEngine.Object.Instantiate(gameObject);
-		m_displayObjects.Add(item);
-		item.transform.SetParent(parent);
-		item.transform.position = Vector3.zero;
-		item.transform.localPosition = Vector3.zero;
-		item.transform.localScale = Vector3.one;
-		Line2D.Line2DRenderer component = item.GetComponent<Line2D.Line2DRenderer>();
-		component.useWorldSpace = false;
-		component.points.Clear();
-		Line2D.Line2DPoint line2DPoint = new Line2D.Line2DPoint();
-		line2DPoint.pos = new Vector3(graphCoordinates.x, graphCoordinates.y, 0f);
-		line2DPoint.width = 0.5f;
-		line2DPoint.color = Color.white;
-		component.points.Add(line2DPoint);
-		Line2D.Line2DPoint line2DPoint2 = new Line2D.Line2DPoint();
-		line2DPoint2.pos = new Vector3(graphCoordinates2.x, graphCoordinates2.y, 0f);
-		line2DPoint2.width = 0.5f;
-		line2DPoint2.color = Color.white;
-		component.points.Add(line2DPoint2);
+		GameObject line = UnityEngine.Object.Instantiate(linePrefab);
+		m_displayObjects.Add(line);
+		line.transform.SetParent(parent);
+		line.transform.position = Vector3.zero;
+		line.transform.localPosition = Vector3.zero;
+		line.transform.localScale = Vector3.one;
+		Line2D.Line2DRenderer lineRenderer = line.GetComponent<Line2D.Line2DRenderer>();
+		lineRenderer.useWorldSpace = false;
+		lineRenderer.points.Clear();
+		Line2D.Line2DPoint startPoint = new Line2D.Line2DPoint();
+		startPoint.pos = new Vector3(start.x, start.y, 0f);
+		startPoint.width = 0.5f;
+		startPoint.color = Color.white;
+		lineRenderer.points.Add(startPoint);
+		Line2D.Line2DPoint endPoint = new Line2D.Line2DPoint();
+		endPoint.pos = new Vector3(end.x, end.y, 0f);
+		endPoint.width = 0.5f;
+		endPoint.color = Color.white;
+		lineRenderer.points.Add(endPoint);
 	}
 
 	private PerformanceRecorder.GazeDataInfo[] GetAllDataWithinTimeRange(float timeRange1, float timeRange2, AssessType assessDisplayType)
 	{
 		PerformanceRecorder performanceRecorder = PerformanceTracking.Instance.GetPerformanceRecorder();
-		List<PerformanceRecorder.GazeDataInfo> list = new List<PerformanceRecorder.GazeDataInfo>();
-		List<PerformanceRecorder.GazeDataInfo> list2 = null;
+		List<PerformanceRecorder.GazeDataInfo> dataInRange = new List<PerformanceRecorder.GazeDataInfo>();
+		List<PerformanceRecorder.GazeDataInfo> source = null;
 		switch (assessDisplayType)
 		{
 		case AssessType.Combined:
-			list2 = performanceRecorder.GetGraphData().m_trackerPointData;
+			source = performanceRecorder.GetGraphData().m_trackerPointData;
 			break;
 		case AssessType.Left:
-			list2 = performanceRecorder.GetGraphData().m_trackerPointLeftData;
+			source = performanceRecorder.GetGraphData().m_trackerPointLeftData;
 			break;
 		case AssessType.Right:
-			list2 = performanceRecorder.GetGraphData().m_trackerPointRightData;
+			source = performanceRecorder.GetGraphData().m_trackerPointRightData;
 			break;
 		}
-		for (int i = 0; i < list2.Count; i++)
+		for (int i = 0; i < source.Count; i++)
 		{
 			// The window is half-open, so a sample exactly on a target's time belongs to that
 			// target and not to the one before.
-			if (list2[i].m_time >= timeRange1 && list2[i].m_time < timeRange2)
+			if (source[i].m_time >= timeRange1 && source[i].m_time < timeRange2)
 			{
-				list.Add(list2[i]);
+				dataInRange.Add(source[i]);
 			}
 		}
-		return list.ToArray();
+		return dataInRange.ToArray();
 	}
 
 	private void ResetReactionGraph()
@@ -1212,7 +1199,7 @@ public class PerformanceDisplay : MonoBehaviour
 		PerformanceStats performanceStats = PerformanceTracking.Instance.GetPerformanceStats();
 		// Each bar gets an equal slot across the zoomed width. With 11 targets on 1600, a slot is
 		// about 145.5 wide. Bar i is centred at slot × i − 800 + slot / 2.
-		float num = m_currentMaxWidth / (float)performanceStats.GetOverallTotal(assessDisplayType);
+		float slotWidth = m_currentMaxWidth / performanceStats.GetOverallTotal(assessDisplayType);
 		for (int i = 0; i < performanceStats.GetOverallTotal(assessDisplayType); i++)
 		{
 			// Target 0 is the start position and has no jump to react to, so it gets no bar. This
@@ -1221,30 +1208,30 @@ public class PerformanceDisplay : MonoBehaviour
 			{
 				continue;
 			}
-			float num2 = performanceStats.GetReactionSpeed(i, assessDisplayType);
-			GameObject item = UnityEngine.Object.Instantiate(m_reactionGraphData.m_barPrefab);
-			Image component = item.GetComponent<Image>();
-			component.rectTransform.SetParent(m_reactionGraphData.m_scrollCanvas);
-			component.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, num * 0.3f);
+			float reactionSpeed = performanceStats.GetReactionSpeed(i, assessDisplayType);
+			GameObject bar = UnityEngine.Object.Instantiate(m_reactionGraphData.m_barPrefab);
+			Image barImage = bar.GetComponent<Image>();
+			barImage.rectTransform.SetParent(m_reactionGraphData.m_scrollCanvas);
+			barImage.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, slotWidth * 0.3f);
 			// One second of latency fills the full 800 height. Longer latencies are capped.
-			component.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, Mathf.Clamp(num2 * 800f, 0f, 800f));
-			component.rectTransform.anchoredPosition = new Vector3(num * (float)i - m_currentMaxWidth * 0.5f + num * 0.5f, m_reactionGraphData.m_barPosY, 0f);
-			component.transform.localScale = Vector3.one;
+			barImage.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, Mathf.Clamp(reactionSpeed * 800f, 0f, 800f));
+			barImage.rectTransform.anchoredPosition = new Vector3(slotWidth * i - m_currentMaxWidth * 0.5f + slotWidth * 0.5f, m_reactionGraphData.m_barPosY, 0f);
+			barImage.transform.localScale = Vector3.one;
 			ColourBank colourBank = ColourBank.GetColourBank();
 			// Colour bands use the same 0.1 s and 0.3 s cut-offs as the marks in AssessGraph.
-			if (num2 < 0.1f)
+			if (reactionSpeed < k_reactionGuessTolerance)
 			{
-				component.color = colourBank.GetColourFromPalette(m_reactionGraphData.m_guessColour);
+				barImage.color = colourBank.GetColourFromPalette(m_reactionGraphData.m_guessColour);
 			}
-			else if (num2 < 0.3f)
+			else if (reactionSpeed < k_reactionTimeToleranceSlow)
 			{
-				component.color = colourBank.GetColourFromPalette(m_reactionGraphData.m_goodColour);
+				barImage.color = colourBank.GetColourFromPalette(m_reactionGraphData.m_goodColour);
 			}
 			else
 			{
-				component.color = colourBank.GetColourFromPalette(m_reactionGraphData.m_slowColour);
+				barImage.color = colourBank.GetColourFromPalette(m_reactionGraphData.m_slowColour);
 			}
-			m_reactionGraphObjects.Add(item);
+			m_reactionGraphObjects.Add(bar);
 		}
 	}
 
@@ -1260,37 +1247,37 @@ public class PerformanceDisplay : MonoBehaviour
 	private void AssessAccuracyGraph(AssessType assessDisplayType)
 	{
 		PerformanceStats performanceStats = PerformanceTracking.Instance.GetPerformanceStats();
-		float num = m_currentMaxWidth / (float)performanceStats.GetOverallTotal(assessDisplayType);
+		float slotWidth = m_currentMaxWidth / performanceStats.GetOverallTotal(assessDisplayType);
 		for (int i = 0; i < performanceStats.GetOverallTotal(assessDisplayType); i++)
 		{
 			if (i == 0)
 			{
 				continue;
 			}
-			float num2 = performanceStats.GetAccuracy(i, assessDisplayType);
-			GameObject item = UnityEngine.Object.Instantiate(m_accuracyGraphData.m_barPrefab);
-			Image component = item.GetComponent<Image>();
-			component.rectTransform.SetParent(m_accuracyGraphData.m_scrollCanvas);
-			component.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, num * 0.3f);
+			float accuracy = performanceStats.GetAccuracy(i, assessDisplayType);
+			GameObject bar = UnityEngine.Object.Instantiate(m_accuracyGraphData.m_barPrefab);
+			Image barImage = bar.GetComponent<Image>();
+			barImage.rectTransform.SetParent(m_accuracyGraphData.m_scrollCanvas);
+			barImage.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, slotWidth * 0.3f);
 			// A gain of 1 reaches 640 and a gain of 1.25 fills the 800 cap.
-			component.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, Mathf.Clamp(num2 * 640f, 0f, 800f));
-			component.rectTransform.anchoredPosition = new Vector3(num * (float)i - m_currentMaxWidth * 0.5f + num * 0.5f, m_accuracyGraphData.m_barPosY, 0f);
-			component.transform.localScale = Vector3.one;
+			barImage.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, Mathf.Clamp(accuracy * 640f, 0f, 800f));
+			barImage.rectTransform.anchoredPosition = new Vector3(slotWidth * i - m_currentMaxWidth * 0.5f + slotWidth * 0.5f, m_accuracyGraphData.m_barPosY, 0f);
+			barImage.transform.localScale = Vector3.one;
 			ColourBank colourBank = ColourBank.GetColourBank();
 			// Colour bands use the same 0.75 and 1.1 cut-offs as SetupShoot.
-			if (num2 < 0.75f)
+			if (accuracy < k_undershootMovementTolerance)
 			{
-				component.color = colourBank.GetColourFromPalette(m_accuracyGraphData.m_underColour);
+				barImage.color = colourBank.GetColourFromPalette(m_accuracyGraphData.m_underColour);
 			}
-			else if (num2 >= 1.1f)
+			else if (accuracy >= k_overshootMovementTolerance)
 			{
-				component.color = colourBank.GetColourFromPalette(m_accuracyGraphData.m_overColour);
+				barImage.color = colourBank.GetColourFromPalette(m_accuracyGraphData.m_overColour);
 			}
 			else
 			{
-				component.color = colourBank.GetColourFromPalette(m_accuracyGraphData.m_goodColour);
+				barImage.color = colourBank.GetColourFromPalette(m_accuracyGraphData.m_goodColour);
 			}
-			m_accuracyGraphObjects.Add(item);
+			m_accuracyGraphObjects.Add(bar);
 		}
 	}
 
@@ -1339,8 +1326,8 @@ public class PerformanceDisplay : MonoBehaviour
 			{
 				m_scrolling = 0.5f;
 				m_currentScroll = 0.5f;
-				float num = m_currentScroll * 2f - 1f;
-				m_root.localPosition = new Vector3(m_maxScrollX * (0f - num), 0f, 0f);
+				float scrollOffset = m_currentScroll * 2f - 1f;
+				m_root.localPosition = new Vector3(m_maxScrollX * -scrollOffset, 0f, 0f);
 				Reset(clearPointData: false);
 				UpdateGraph(AssessType.Combined);
 				AssessGraph(AssessType.Combined, renderGraph: true);
@@ -1350,8 +1337,8 @@ public class PerformanceDisplay : MonoBehaviour
 			// Scrolling only moves the root and relabels the time axis. Nothing is rebuilt.
 			if (UpdateScroll())
 			{
-				float num2 = m_currentScroll * 2f - 1f;
-				m_root.localPosition = new Vector3(m_maxScrollX * (0f - num2), 0f, 0f);
+				float scrollOffset = m_currentScroll * 2f - 1f;
+				m_root.localPosition = new Vector3(m_maxScrollX * -scrollOffset, 0f, 0f);
 				SetupText(AssessType.Combined);
 			}
 			// While recording live, the time axis grows with game time. That stretches the traces
@@ -1407,7 +1394,7 @@ public class PerformanceDisplay : MonoBehaviour
 	private void UpdatePageProcess(bool pageUp)
 	{
 		DisplayType displayType = m_displayType;
-		bool flag = false;
+		bool pageRequested = false;
 		if (!pageUp)
 		{
 			displayType = m_displayType + 1;
@@ -1419,7 +1406,7 @@ public class PerformanceDisplay : MonoBehaviour
 			{
 				displayType = endType - 1;
 			}
-			flag = true;
+			pageRequested = true;
 		}
 		else
 		{
@@ -1428,9 +1415,9 @@ public class PerformanceDisplay : MonoBehaviour
 			{
 				displayType = DisplayType.Overview;
 			}
-			flag = true;
+			pageRequested = true;
 		}
-		if (flag && displayType != m_displayType)
+		if (pageRequested && displayType != m_displayType)
 		{
 			SetDisplayType(displayType);
 		}
@@ -1472,10 +1459,10 @@ public class PerformanceDisplay : MonoBehaviour
 	{
 		// Scroll moves 0.2 of the range per second, so the full range takes 5 s. Holding left
 		// shift raises this to 0.5, which takes 2 s. The right arrow wins if both arrows are held.
-		float num = (Input.GetKey(KeyCode.LeftShift) ? k_fastScrollSpeed : k_scrollSpeed);
+		float scrollSpeed = (Input.GetKey(KeyCode.LeftShift) ? k_fastScrollSpeed : k_scrollSpeed);
 		if (Input.GetKey(KeyCode.RightArrow))
 		{
-			m_scrolling += num * Time.deltaTime;
+			m_scrolling += scrollSpeed * Time.deltaTime;
 			if (m_scrolling > 1f)
 			{
 				m_scrolling = 1f;
@@ -1483,7 +1470,7 @@ public class PerformanceDisplay : MonoBehaviour
 		}
 		else if (Input.GetKey(KeyCode.LeftArrow))
 		{
-			m_scrolling -= num * Time.deltaTime;
+			m_scrolling -= scrollSpeed * Time.deltaTime;
 			if (m_scrolling < 0f)
 			{
 				m_scrolling = 0f;
@@ -1589,14 +1576,14 @@ public class PerformanceDisplay : MonoBehaviour
 		distancesBetweenLeftAndRight = new List<float>();
 		for (int i = 0; i < totalNumberOfDataPoints; i++)
 		{
-			float num = Vector2.Distance(new Vector2(leftGazeData[i].m_position.x, leftGazeData[i].m_position.y), new Vector2(rightGazeData[i].m_position.x, rightGazeData[i].m_position.y));
-			distancesBetweenLeftAndRight.Add(num);
-			meanDistanceBetweenLeftAndRight += num;
+			float distance = Vector2.Distance(new Vector2(leftGazeData[i].m_position.x, leftGazeData[i].m_position.y), new Vector2(rightGazeData[i].m_position.x, rightGazeData[i].m_position.y));
+			distancesBetweenLeftAndRight.Add(distance);
+			meanDistanceBetweenLeftAndRight += distance;
 		}
 		// Empty input leaves every result at 0.
 		if (totalNumberOfDataPoints > 0)
 		{
-			meanDistanceBetweenLeftAndRight /= (float)totalNumberOfDataPoints;
+			meanDistanceBetweenLeftAndRight /= totalNumberOfDataPoints;
 		}
 		else
 		{
@@ -1604,19 +1591,19 @@ public class PerformanceDisplay : MonoBehaviour
 		}
 		for (int j = 0; j < totalNumberOfDataPoints; j++)
 		{
-			float f = Vector2.Distance(new Vector2(leftGazeData[j].m_position.x, leftGazeData[j].m_position.y), new Vector2(rightGazeData[j].m_position.x, rightGazeData[j].m_position.y));
-			sumSquaredDifferencesFromTheMeanDistanceBetweenLeftAndRight += Mathf.Pow(Mathf.Abs(f - meanDistanceBetweenLeftAndRight), 2f);
+			float distance = Vector2.Distance(new Vector2(leftGazeData[j].m_position.x, leftGazeData[j].m_position.y), new Vector2(rightGazeData[j].m_position.x, rightGazeData[j].m_position.y));
+			sumSquaredDifferencesFromTheMeanDistanceBetweenLeftAndRight += Mathf.Pow(Mathf.Abs(distance - meanDistanceBetweenLeftAndRight), 2f);
 		}
-		float num2 = 0f;
+		float variance = 0f;
 		if (totalNumberOfDataPoints > 0)
 		{
-			num2 = sumSquaredDifferencesFromTheMeanDistanceBetweenLeftAndRight / (float)totalNumberOfDataPoints;
+			variance = sumSquaredDifferencesFromTheMeanDistanceBetweenLeftAndRight / totalNumberOfDataPoints;
 		}
 		else
 		{
-			num2 = 0f;
+			variance = 0f;
 		}
-		standardDeviation = Mathf.Sqrt(num2);
+		standardDeviation = Mathf.Sqrt(variance);
 		// The coefficient stays 0 when the mean is about 0, rather than dividing by it.
 		if (!Mathf.Approximately(meanDistanceBetweenLeftAndRight, 0f))
 		{
@@ -1643,7 +1630,7 @@ public class PerformanceDisplay : MonoBehaviour
 		}
 		if (totalNumberOfDataPoints > 0)
 		{
-			meanDistanceFromCentre /= (float)totalNumberOfDataPoints;
+			meanDistanceFromCentre /= totalNumberOfDataPoints;
 		}
 		else
 		{
@@ -1651,19 +1638,19 @@ public class PerformanceDisplay : MonoBehaviour
 		}
 		for (int j = 0; j < totalNumberOfDataPoints; j++)
 		{
-			float magnitude2 = new Vector2(combinedGazeData[j].m_position.x, combinedGazeData[j].m_position.y).magnitude;
-			sumSquaredDifferencesFromTheMeanDistanceFromCentre += Mathf.Pow(Mathf.Abs(magnitude2 - meanDistanceFromCentre), 2f);
+			float magnitude = new Vector2(combinedGazeData[j].m_position.x, combinedGazeData[j].m_position.y).magnitude;
+			sumSquaredDifferencesFromTheMeanDistanceFromCentre += Mathf.Pow(Mathf.Abs(magnitude - meanDistanceFromCentre), 2f);
 		}
-		float num = 0f;
+		float variance = 0f;
 		if (combinedGazeData.Count > 0)
 		{
-			num = sumSquaredDifferencesFromTheMeanDistanceFromCentre / (float)totalNumberOfDataPoints;
+			variance = sumSquaredDifferencesFromTheMeanDistanceFromCentre / totalNumberOfDataPoints;
 		}
 		else
 		{
-			num = 0f;
+			variance = 0f;
 		}
-		standardDeviation = Mathf.Sqrt(num);
+		standardDeviation = Mathf.Sqrt(variance);
 		if (!Mathf.Approximately(meanDistanceFromCentre, 0f))
 		{
 			coefficientOfVariation = standardDeviation / meanDistanceFromCentre;
@@ -1684,24 +1671,24 @@ public class PerformanceDisplay : MonoBehaviour
 		distancesFromStimuli = new List<float>();
 		for (int i = 0; i < totalNumberOfDataPoints; i++)
 		{
-			Vector2 zero = Vector2.zero;
+			Vector2 stimulus = Vector2.zero;
 			// The stimulus for a sample is the first target point timed strictly after it. A
 			// sample with no later target is measured against the origin.
 			foreach (PerformanceRecorder.GazeDataInfo targetDatum in targetData)
 			{
 				if (targetDatum.m_time > combinedGazeData[i].m_time)
 				{
-					zero = targetDatum.m_position.GetVector2();
+					stimulus = targetDatum.m_position.GetVector2();
 					break;
 				}
 			}
-			float num = Mathf.Abs(Vector2.Distance(zero, combinedGazeData[i].m_position.GetVector2()));
-			distancesFromStimuli.Add(num);
-			meanDistanceFromStimuli += num;
+			float distance = Mathf.Abs(Vector2.Distance(stimulus, combinedGazeData[i].m_position.GetVector2()));
+			distancesFromStimuli.Add(distance);
+			meanDistanceFromStimuli += distance;
 		}
 		if (totalNumberOfDataPoints > 0)
 		{
-			meanDistanceFromStimuli /= (float)totalNumberOfDataPoints;
+			meanDistanceFromStimuli /= totalNumberOfDataPoints;
 		}
 		else
 		{
@@ -1709,28 +1696,28 @@ public class PerformanceDisplay : MonoBehaviour
 		}
 		for (int j = 0; j < totalNumberOfDataPoints; j++)
 		{
-			Vector2 zero2 = Vector2.zero;
-			foreach (PerformanceRecorder.GazeDataInfo targetDatum2 in targetData)
+			Vector2 stimulus = Vector2.zero;
+			foreach (PerformanceRecorder.GazeDataInfo targetDatum in targetData)
 			{
-				if (targetDatum2.m_time > combinedGazeData[j].m_time)
+				if (targetDatum.m_time > combinedGazeData[j].m_time)
 				{
-					zero2 = targetDatum2.m_position.GetVector2();
+					stimulus = targetDatum.m_position.GetVector2();
 					break;
 				}
 			}
-			float f = Mathf.Abs(Vector2.Distance(zero2, combinedGazeData[j].m_position.GetVector2()));
-			sumSquaredDifferencesFromTheMeanDistanceFromStimuli += Mathf.Pow(Mathf.Abs(f - meanDistanceFromStimuli), 2f);
+			float distance = Mathf.Abs(Vector2.Distance(stimulus, combinedGazeData[j].m_position.GetVector2()));
+			sumSquaredDifferencesFromTheMeanDistanceFromStimuli += Mathf.Pow(Mathf.Abs(distance - meanDistanceFromStimuli), 2f);
 		}
-		float num2 = 0f;
+		float variance = 0f;
 		if (combinedGazeData.Count > 0)
 		{
-			num2 = sumSquaredDifferencesFromTheMeanDistanceFromStimuli / (float)totalNumberOfDataPoints;
+			variance = sumSquaredDifferencesFromTheMeanDistanceFromStimuli / totalNumberOfDataPoints;
 		}
 		else
 		{
-			num2 = 0f;
+			variance = 0f;
 		}
-		standardDeviation = Mathf.Sqrt(num2);
+		standardDeviation = Mathf.Sqrt(variance);
 		if (!Mathf.Approximately(meanDistanceFromStimuli, 0f))
 		{
 			coefficientOfVariation = standardDeviation / meanDistanceFromStimuli;
@@ -1756,7 +1743,7 @@ public class PerformanceDisplay : MonoBehaviour
 		}
 		if (totalNumberOfDataPoints > 0)
 		{
-			meanSize /= (float)totalNumberOfDataPoints;
+			meanSize /= totalNumberOfDataPoints;
 		}
 		else
 		{
@@ -1766,16 +1753,16 @@ public class PerformanceDisplay : MonoBehaviour
 		{
 			sumSquaredDifferencesFromTheMeanSize += Mathf.Pow(Mathf.Abs(pupilSizeData[j].m_size_mm - meanSize), 2f);
 		}
-		float num = 0f;
+		float variance = 0f;
 		if (pupilSizeData.Count > 0)
 		{
-			num = sumSquaredDifferencesFromTheMeanSize / (float)totalNumberOfDataPoints;
+			variance = sumSquaredDifferencesFromTheMeanSize / totalNumberOfDataPoints;
 		}
 		else
 		{
-			num = 0f;
+			variance = 0f;
 		}
-		standardDeviation = Mathf.Sqrt(num);
+		standardDeviation = Mathf.Sqrt(variance);
 		if (!Mathf.Approximately(meanSize, 0f))
 		{
 			coefficientOfVariation = standardDeviation / meanSize;
@@ -1796,13 +1783,13 @@ public class PerformanceDisplay : MonoBehaviour
 		pupilSizeDifferences = new List<float>();
 		for (int i = 0; i < totalNumberOfDataPoints; i++)
 		{
-			float num = Mathf.Abs(leftPupilSizeData[i].m_size_mm - rightPupilSizeData[i].m_size_mm);
-			pupilSizeDifferences.Add(num);
-			meanSizeDifference += num;
+			float difference = Mathf.Abs(leftPupilSizeData[i].m_size_mm - rightPupilSizeData[i].m_size_mm);
+			pupilSizeDifferences.Add(difference);
+			meanSizeDifference += difference;
 		}
 		if (totalNumberOfDataPoints > 0)
 		{
-			meanSizeDifference /= (float)totalNumberOfDataPoints;
+			meanSizeDifference /= totalNumberOfDataPoints;
 		}
 		else
 		{
@@ -1810,19 +1797,19 @@ public class PerformanceDisplay : MonoBehaviour
 		}
 		for (int j = 0; j < totalNumberOfDataPoints; j++)
 		{
-			float f = Mathf.Abs(leftPupilSizeData[j].m_size_mm - rightPupilSizeData[j].m_size_mm);
-			sumSquaredDifferencesFromTheMeanSizeDifference += Mathf.Pow(Mathf.Abs(f - meanSizeDifference), 2f);
+			float difference = Mathf.Abs(leftPupilSizeData[j].m_size_mm - rightPupilSizeData[j].m_size_mm);
+			sumSquaredDifferencesFromTheMeanSizeDifference += Mathf.Pow(Mathf.Abs(difference - meanSizeDifference), 2f);
 		}
-		float num2 = 0f;
+		float variance = 0f;
 		if (totalNumberOfDataPoints > 0)
 		{
-			num2 = sumSquaredDifferencesFromTheMeanSizeDifference / (float)totalNumberOfDataPoints;
+			variance = sumSquaredDifferencesFromTheMeanSizeDifference / totalNumberOfDataPoints;
 		}
 		else
 		{
-			num2 = 0f;
+			variance = 0f;
 		}
-		standardDeviation = Mathf.Sqrt(num2);
+		standardDeviation = Mathf.Sqrt(variance);
 		if (!Mathf.Approximately(meanSizeDifference, 0f))
 		{
 			coefficientOfVariation = standardDeviation / meanSizeDifference;
@@ -1858,67 +1845,67 @@ public class PerformanceDisplay : MonoBehaviour
 	/// </summary>
 	private void PlotGraphPoints(ref Line2D.Line2DRenderer lineRenderer, ref PerformanceRecorder.GraphData graphData, PerformanceRecorder.TrackingType trackingType, PlottingGraphContext plottingGraphContext, float totalTime)
 	{
-		List<PerformanceRecorder.GazeDataInfo> list = null;
+		List<PerformanceRecorder.GazeDataInfo> data = null;
 		switch (plottingGraphContext)
 		{
 		case PlottingGraphContext.Target_Stimuli:
-			list = graphData.m_targetPointData;
+			data = graphData.m_targetPointData;
 			break;
 		case PlottingGraphContext.Gaze_Combined:
-			list = graphData.m_trackerPointData;
+			data = graphData.m_trackerPointData;
 			break;
 		case PlottingGraphContext.Gaze_Left:
-			list = graphData.m_trackerPointLeftData;
+			data = graphData.m_trackerPointLeftData;
 			break;
 		case PlottingGraphContext.Gaze_Right:
-			list = graphData.m_trackerPointRightData;
+			data = graphData.m_trackerPointRightData;
 			break;
 		}
 		lineRenderer.points.Clear();
-		Line2D.Line2DPoint line2DPoint = new Line2D.Line2DPoint();
-		line2DPoint.pos = new Vector3((0f - m_currentMaxWidth) * 0.5f, 0f, 0f);
-		line2DPoint.width = 0.5f;
-		line2DPoint.color = Color.white;
-		lineRenderer.points.Add(line2DPoint);
+		Line2D.Line2DPoint startPoint = new Line2D.Line2DPoint();
+		startPoint.pos = new Vector3(-m_currentMaxWidth * 0.5f, 0f, 0f);
+		startPoint.width = 0.5f;
+		startPoint.color = Color.white;
+		lineRenderer.points.Add(startPoint);
 		// m_previousYCoordinate is shared by all four traces, so it is reset for each one.
 		m_previousYCoordinate = 0f;
-		for (int i = 0; i < list.Count; i++)
+		for (int i = 0; i < data.Count; i++)
 		{
 			Vector2 graphCoordinates = Vector2.zero;
 			switch (trackingType)
 			{
 			case PerformanceRecorder.TrackingType.XAxis:
 			case PerformanceRecorder.TrackingType.SmoothPursuit_Tracking:
-				graphCoordinates = GetGraphCoordinates(list[i].m_position.x, list[i].m_time);
+				graphCoordinates = GetGraphCoordinates(data[i].m_position.x, data[i].m_time);
 				break;
 			case PerformanceRecorder.TrackingType.YAxis:
-				graphCoordinates = GetGraphCoordinates(list[i].m_position.y, list[i].m_time);
+				graphCoordinates = GetGraphCoordinates(data[i].m_position.y, data[i].m_time);
 				break;
 			case PerformanceRecorder.TrackingType.Distance:
 			{
 				// Distance from the origin, clamped to 0..1, so the trace never leaves the graph.
-				float num = Mathf.Clamp(Vector2.Distance(Vector2.zero, list[i].m_position.GetVector2()), 0f, 1f);
-				graphCoordinates = GetGraphCoordinates(num, list[i].m_time);
+				float distance = Mathf.Clamp(Vector2.Distance(Vector2.zero, data[i].m_position.GetVector2()), 0f, 1f);
+				graphCoordinates = GetGraphCoordinates(distance, data[i].m_time);
 				break;
 			}
 			}
-			Line2D.Line2DPoint line2DPoint2 = new Line2D.Line2DPoint();
-			line2DPoint2.pos = new Vector3(graphCoordinates.x, m_previousYCoordinate, 0f);
-			line2DPoint2.width = 0.5f;
-			line2DPoint2.color = Color.white;
-			lineRenderer.points.Add(line2DPoint2);
-			Line2D.Line2DPoint line2DPoint3 = new Line2D.Line2DPoint();
-			line2DPoint3.pos = new Vector3(graphCoordinates.x, graphCoordinates.y, 0f);
-			line2DPoint3.width = 0.5f;
-			line2DPoint3.color = Color.white;
-			lineRenderer.points.Add(line2DPoint3);
+			Line2D.Line2DPoint stepPoint = new Line2D.Line2DPoint();
+			stepPoint.pos = new Vector3(graphCoordinates.x, m_previousYCoordinate, 0f);
+			stepPoint.width = 0.5f;
+			stepPoint.color = Color.white;
+			lineRenderer.points.Add(stepPoint);
+			Line2D.Line2DPoint samplePoint = new Line2D.Line2DPoint();
+			samplePoint.pos = new Vector3(graphCoordinates.x, graphCoordinates.y, 0f);
+			samplePoint.width = 0.5f;
+			samplePoint.color = Color.white;
+			lineRenderer.points.Add(samplePoint);
 			m_previousYCoordinate = graphCoordinates.y;
 		}
-		Line2D.Line2DPoint line2DPoint4 = new Line2D.Line2DPoint();
-		line2DPoint4.pos = new Vector3(m_currentMaxWidth * 0.5f, m_previousYCoordinate, 0f);
-		line2DPoint4.width = 0.5f;
-		line2DPoint4.color = Color.white;
-		lineRenderer.points.Add(line2DPoint4);
+		Line2D.Line2DPoint endPoint = new Line2D.Line2DPoint();
+		endPoint.pos = new Vector3(m_currentMaxWidth * 0.5f, m_previousYCoordinate, 0f);
+		endPoint.width = 0.5f;
+		endPoint.color = Color.white;
+		lineRenderer.points.Add(endPoint);
 		// Points are built first and applied once.
 		lineRenderer.Apply();
 	}
