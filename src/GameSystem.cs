@@ -1989,7 +1989,7 @@ public class GameSystem : Singleton<GameSystem>
     #region Utility Device
     public static int GetResolutionHeightForWidthAndAspectRatio(int width)
     {
-        return ((int)((float)width / ((float)Screen.width / (float)Screen.height)));
+        return ((int)(width / ((float)Screen.width / Screen.height)));
     }
     #endregion
 
