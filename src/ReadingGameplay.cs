@@ -982,7 +982,7 @@ public class ReadingGameplay : MonoBehaviour
                     Vector3 point2 = new Vector3((1920f * m_graphData.m_trackerPointData[m_playbackIndex_Centre].m_position.x) / 2f, (GameSystem.GetResolutionHeightForWidthAndAspectRatio(1920) * m_graphData.m_trackerPointData[m_playbackIndex_Centre].m_position.y) / 2f, 0f);
                     Vector3 point1Normal = new Vector3((1920f * m_graphData.m_trackerPointData[m_playbackIndex_Centre - 1].m_position.x) / 2f, (GameSystem.GetResolutionHeightForWidthAndAspectRatio(1920) * m_graphData.m_trackerPointData[m_playbackIndex_Centre - 1].m_position.y) / 2f, 0f);
 
-                    for (int i = 1; i <= 5; i++)
+                    for (int i = 1; i <= NUM_SPOTLIGHTS_PER_GAZE_LINE; i++)
                     {
                         Transform spotlightObj = GetSpotlightFromPool();
                         if (spotlightObj != null)
