@@ -424,9 +424,9 @@ public class GazeStimulusPlayback : MonoBehaviour
     {
         float ratio = Mathf.Clamp01(indicatorTime / totalTime);
 
-        float yPos = m_playbackData.m_xPosMinMax.x + (m_playbackData.m_xPosMinMax.y - m_playbackData.m_xPosMinMax.x) * ratio;
+        float xPos = m_playbackData.m_xPosMinMax.x + (m_playbackData.m_xPosMinMax.y - m_playbackData.m_xPosMinMax.x) * ratio;
 
-        m_playbackData.m_playbackIndicator.rectTransform.localPosition = new Vector3(yPos, m_playbackData.m_playbackIndicator.rectTransform.localPosition.y, m_playbackData.m_playbackIndicator.rectTransform.localPosition.z);
+        m_playbackData.m_playbackIndicator.rectTransform.localPosition = new Vector3(xPos, m_playbackData.m_playbackIndicator.rectTransform.localPosition.y, m_playbackData.m_playbackIndicator.rectTransform.localPosition.z);
     }
 
     IEnumerator UpdateLeftTracker(float currentPlaybackTime)
