@@ -172,9 +172,9 @@ public class PerformanceRecorder : MonoBehaviour
         {
             // Defaults apply only to null, which is what a file saved without these fields loads
             // as; an empty string from Reset is kept as it is.
-            if (m_actualScreenResolutionWidth == null) { m_actualScreenResolutionWidth = ((int)1920).ToString(); }
-            if (m_actualScreenResolutionHeight == null) { m_actualScreenResolutionHeight = ((int)1080).ToString(); }
-            if (m_actualScreenAspectRatio == null) { m_actualScreenAspectRatio = ((float)(16.0f / 9.0f)).ToString(); }
+            if (m_actualScreenResolutionWidth == null) { m_actualScreenResolutionWidth = 1920.ToString(); }
+            if (m_actualScreenResolutionHeight == null) { m_actualScreenResolutionHeight = 1080.ToString(); }
+            if (m_actualScreenAspectRatio == null) { m_actualScreenAspectRatio = (16.0f / 9.0f).ToString(); }
 
             // Converted values fall back to the actual ones, so this must run after the
             // actual-resolution defaults above.
