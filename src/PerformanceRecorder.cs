@@ -650,7 +650,7 @@ public class PerformanceRecorder : MonoBehaviour
                     // Divides by one less than the target total, so 9 hits out of 10 targets gives
                     // 9 / 9 * 100 = 100%; a total of exactly 1 divides by zero and yields Infinity
                     // or NaN, which the guard above does not exclude.
-                    axis.m_percentage = ((float)axis.m_score / (float)(axis.m_totalNumberOfTargets - 1)) * 100;
+                    axis.m_percentage = ((float)axis.m_score / (axis.m_totalNumberOfTargets - 1)) * 100;
 
                     axis.m_numSlowReactions = performanceStats.GetNumSlowReactions((PerformanceDisplay.AssessType)i);
                     axis.m_numOvershoots = performanceStats.GetNumOverShoots((PerformanceDisplay.AssessType)i);
@@ -869,7 +869,7 @@ public class PerformanceRecorder : MonoBehaviour
         // the current culture's float format.
         m_graphData.m_actualScreenResolutionWidth = Screen.width.ToString();
         m_graphData.m_actualScreenResolutionHeight = Screen.height.ToString();
-        m_graphData.m_actualScreenAspectRatio = ((float)Screen.width / (float)Screen.height).ToString();
+        m_graphData.m_actualScreenAspectRatio = ((float)Screen.width / Screen.height).ToString();
 
         // Hardcoded to 1920x1080 - the GenerateGraphs website assumes a 1920x1080 screen resolution and converts accordingly
         // We record the screen resolution and aspect ratio of the current screen, and the converted screen resolution, in our JSON files
