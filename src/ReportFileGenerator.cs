@@ -58,10 +58,10 @@ public class ReportFileGenerator : MonoBehaviour
                 String resultMode = "Reading";
                 
                 
-                String errorOutputStringB;
+                String reportFilenameReading;
                 String reportOutputStringReading;
                 
-                PerformanceTracking.Instance.GetPerformanceRecorder().SaveGazeDataReport("", modeType, out errorOutputStringB, out reportOutputStringReading, resultMode, false);
+                PerformanceTracking.Instance.GetPerformanceRecorder().SaveGazeDataReport("", modeType, out reportFilenameReading, out reportOutputStringReading, resultMode, false);
                 jsonField.text = reportOutputStringReading;
             }
             else
@@ -77,9 +77,9 @@ public class ReportFileGenerator : MonoBehaviour
                 PerformanceTracking.Instance.GetPerformanceDisplay().AssessGraph(PerformanceDisplay.AssessType.Left, false);
                 PerformanceTracking.Instance.GetPerformanceDisplay().AssessGraph(PerformanceDisplay.AssessType.Right, false);
                 
-                String errorOutputString;
+                String reportFilename;
                 String reportOutputString;
-                PerformanceTracking.Instance.GetPerformanceRecorder().SaveGazeDataReport("", modeType, out errorOutputString, out reportOutputString, resultMode, false);
+                PerformanceTracking.Instance.GetPerformanceRecorder().SaveGazeDataReport("", modeType, out reportFilename, out reportOutputString, resultMode, false);
                 jsonField.text = reportOutputString;
             }   
 
