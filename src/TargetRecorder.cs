@@ -100,13 +100,13 @@ public class TargetRecorder : MonoBehaviour
         StoreGameplayData(m_currentRoundIndex);
 
         // Setup the mode parameters
-        ModeSetupTool.SetupData ss = ModeSetupTool.Instance.GetSetupData(currentMode);
+        ModeSetupTool.SetupData setupData = ModeSetupTool.Instance.GetSetupData(currentMode);
 
         // Save, as a json string
         string saveData = JsonUtility.ToJson(m_gameplayData[m_currentRoundIndex], true);
         // The file name uses m_roundIndex, while the stored data came from m_currentRoundIndex, so
         // the two indices are independent here.
-        StreamWriter streamWriter = File.CreateText(Application.dataPath + "/TargetData/" + ss.m_dataPrefix + "-TargetData-" + m_roundIndex + ".json");
+        StreamWriter streamWriter = File.CreateText(Application.dataPath + "/TargetData/" + setupData.m_dataPrefix + "-TargetData-" + m_roundIndex + ".json");
         streamWriter.Write(saveData);
         // File.CreateText overwrites any existing file for this prefix and round.
         streamWriter.Close();
@@ -138,10 +138,10 @@ public class TargetRecorder : MonoBehaviour
     public bool LoadData(ModeSetupTool.ModeType currentMode, int roundIndex, out GameplayData newGameplayData)
     {
         newGameplayData = new GameplayData();
-        ModeSetupTool.SetupData ss = ModeSetupTool.Instance.GetSetupData(currentMode);
+        ModeSetupTool.SetupData setupData = ModeSetupTool.Instance.GetSetupData(currentMode);
 
         // Check if file exists
-        string fullPath = Application.dataPath + "/TargetData/" + ss.m_dataPrefix + "-TargetData-" + roundIndex + ".json";
+        string fullPath = Application.dataPath + "/TargetData/" + setupData.m_dataPrefix + "-TargetData-" + roundIndex + ".json";
         // A missing file returns false and leaves newGameplayData as a default struct with null
         // arrays.
         if (File.Exists(fullPath))
