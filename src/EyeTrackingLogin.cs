@@ -27,7 +27,7 @@ public class EyeTrackingLogin : MonoBehaviour
         {
             Action appLinksSuccess = delegate ()
             {
-                StartCoroutine(GameSystem.CheckVersionForUpdate(CheckVersionForUpdateSuccess, CheckVersionForUpdateFailed, new GameSystem.CheckVersionForUpdateValues("1.07.020")));
+                StartCoroutine(GameSystem.CheckVersionForUpdate(CheckVersionForUpdateSuccess, CheckVersionForUpdateFailed, new GameSystem.CheckVersionForUpdateValues(GameSystem.appVersion)));
             };
 
             // Call API to get the links first
@@ -81,7 +81,7 @@ public class EyeTrackingLogin : MonoBehaviour
 
         }
         rememberMeObj.isOn = rememberMe;
-        StartCoroutine(GameSystem.CheckVersionForUpdate(CheckVersionForUpdateSuccess, CheckVersionForUpdateFailed, new GameSystem.CheckVersionForUpdateValues("1.07.020")));
+        StartCoroutine(GameSystem.CheckVersionForUpdate(CheckVersionForUpdateSuccess, CheckVersionForUpdateFailed, new GameSystem.CheckVersionForUpdateValues(GameSystem.appVersion)));
     }
 
     private void RetryGetAppLinks(Action success)

@@ -42,7 +42,7 @@ public class EyeTrackingSystemCheck : MonoBehaviour
 
     private void GetAppLinksSuccess()
     {
-        StartCoroutine(GameSystem.CheckVersionForUpdate(CheckVersionForUpdateSuccess, CheckVersionForUpdateFailed, new GameSystem.CheckVersionForUpdateValues("1.07.020"), 0));
+        StartCoroutine(GameSystem.CheckVersionForUpdate(CheckVersionForUpdateSuccess, CheckVersionForUpdateFailed, new GameSystem.CheckVersionForUpdateValues(GameSystem.appVersion), 0));
     }
 
     public void RetryGetAppLinks(Action success)
@@ -121,7 +121,7 @@ public class EyeTrackingSystemCheck : MonoBehaviour
         {
             Action appLinksSuccess = delegate
             {
-                StartCoroutine(GameSystem.CheckVersionForUpdate(CheckVersionForUpdateSuccess, CheckVersionForUpdateFailed, new GameSystem.CheckVersionForUpdateValues("1.07.020"), 0));
+                StartCoroutine(GameSystem.CheckVersionForUpdate(CheckVersionForUpdateSuccess, CheckVersionForUpdateFailed, new GameSystem.CheckVersionForUpdateValues(GameSystem.appVersion), 0));
             };
 
             Action success = delegate
