@@ -103,12 +103,12 @@ public class TobiiServicesManager : MonoBehaviour
 
     private bool UninstallationStateFileExists()
     {
-        string tobiiServicesInstallationStateFilePath = windowsTobiiServicesUninstallationStateFilePath;
+        string tobiiServicesUninstallationStateFilePath = windowsTobiiServicesUninstallationStateFilePath;
         if (GameSystem.IsMacOSBuild())
         {
-            tobiiServicesInstallationStateFilePath = macOSTobiiServicesUninstallationStateFilePath;
+            tobiiServicesUninstallationStateFilePath = macOSTobiiServicesUninstallationStateFilePath;
         }
-        return File.Exists(tobiiServicesInstallationStateFilePath);
+        return File.Exists(tobiiServicesUninstallationStateFilePath);
     }
 
     private void DeleteTobiiServicesInstallationStateFile()
@@ -126,14 +126,14 @@ public class TobiiServicesManager : MonoBehaviour
 
     private void DeleteTobiiServicesUninstallationStateFile()
     {
-        string tobiiServicesInstallationStateFilePath = windowsTobiiServicesUninstallationStateFilePath;
+        string tobiiServicesUninstallationStateFilePath = windowsTobiiServicesUninstallationStateFilePath;
         if (GameSystem.IsMacOSBuild())
         {
-            tobiiServicesInstallationStateFilePath = macOSTobiiServicesUninstallationStateFilePath;
+            tobiiServicesUninstallationStateFilePath = macOSTobiiServicesUninstallationStateFilePath;
         }
         if (UninstallationStateFileExists())
         {
-            File.Delete(tobiiServicesInstallationStateFilePath);
+            File.Delete(tobiiServicesUninstallationStateFilePath);
         }
     }
 
