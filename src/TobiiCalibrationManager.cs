@@ -230,7 +230,7 @@ public class TobiiCalibrationManager : MonoBehaviour
     private void PlaceCalibrationPoint(Vector2 normalizedCalibrationPoint)
     {
         // Convert from normalized coordinate with origin in top left to Unity specific screen coordinate with origin in middle
-        calibrationDot.transform.localPosition = new Vector3(1920.0f * (normalizedCalibrationPoint.x - 0.5f), (float)GameSystem.GetResolutionHeightForWidthAndAspectRatio(1920) * (-normalizedCalibrationPoint.y + 0.5f), 0.0f);
+        calibrationDot.transform.localPosition = new Vector3(1920.0f * (normalizedCalibrationPoint.x - 0.5f), GameSystem.GetResolutionHeightForWidthAndAspectRatio(1920) * (-normalizedCalibrationPoint.y + 0.5f), 0.0f);
     }
 
     public bool IsCalibrationRunning()
