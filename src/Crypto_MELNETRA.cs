@@ -108,7 +108,7 @@ public class Crypto_MELNETRA
 
             for (int i = 0; i < Convert.FromBase64String(input).Length - (16 + 2); i++)
             {
-                passwordBytes[i] = (byte)Convert.FromBase64String(input)[i];
+                passwordBytes[i] = Convert.FromBase64String(input)[i];
             }
 
             cStream.Write(passwordBytes, 0, passwordBytes.Length);
@@ -150,11 +150,11 @@ public class Crypto_MELNETRA
 
     public static byte[] getIVForDecryption(string input)
     {
-        byte[] r1 = Convert.FromBase64String(input);
-        string r2 = Encoding.UTF8.GetString(r1);
+        byte[] inputBytes = Convert.FromBase64String(input);
+        string inputText = Encoding.UTF8.GetString(inputBytes);
 
         // The IV characters decode unchanged because each one is a single ASCII byte in UTF-8.
-        string result = r2.Substring(r2.Length - 16, 16);
+        string result = inputText.Substring(inputText.Length - 16, 16);
 
         return Encoding.ASCII.GetBytes(result);
     }
