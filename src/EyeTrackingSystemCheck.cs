@@ -366,7 +366,7 @@ public class EyeTrackingSystemCheck : MonoBehaviour
     {
         // Keys combine the version string, build type and step, so switching between staging and
         // production, or changing the version, starts from no stored progress.
-        return $"1.07.020_{GameSystem.appTypeBuild.ToString()}_{type.ToString()}";
+        return $"{GameSystem.appVersion}_{GameSystem.appTypeBuild.ToString()}_{type.ToString()}";
     }
 
     public static bool CheckSystemCheckStatus(SystemCheckChecklistItemType type)

@@ -463,7 +463,7 @@ public class Gameplay : MonoBehaviour
 
         string pupilSizeDataString = "";
         string fileDataString = "";
-        PerformanceTracking.Instance.GetPerformanceRecorder().SazePupilSizeData(GameSystem.CurrentAssessmentGUID, out pupilSizeDataString, out fileDataString);
+        PerformanceTracking.Instance.GetPerformanceRecorder().SavePupilSizeData(GameSystem.CurrentAssessmentGUID, out pupilSizeDataString, out fileDataString);
 
         string reportJsonString = "";
         string reportFileDataString = "";

@@ -716,7 +716,7 @@ public class PerformanceRecorder : MonoBehaviour
     /// Serializes all of the pupil data held here; the file name uses only the GUID, with no
     /// tracking prefix.
     /// </summary>
-    public void SazePupilSizeData(string newAssessmentGUID, out string rawDataFilename, out string rawDataJSONUnpretty)
+    public void SavePupilSizeData(string newAssessmentGUID, out string rawDataFilename, out string rawDataJSONUnpretty)
     {
         string rawData = LitJson.JsonMapper.ToJson(m_pupilSizeData);
         rawDataJSONUnpretty = MinifyJson(rawData);

@@ -358,7 +358,7 @@ public class ReadingGameplay : MonoBehaviour
         // Post Pupil Data after to keep behaviour consistent in case of error
         string pupilDataDownloadURL = "";
         string pupilDataHashID = "";
-        PerformanceTracking.Instance.GetPerformanceRecorder().SazePupilSizeData(GameSystem.CurrentAssessmentGUID, out pupilDataDownloadURL, out pupilDataHashID);
+        PerformanceTracking.Instance.GetPerformanceRecorder().SavePupilSizeData(GameSystem.CurrentAssessmentGUID, out pupilDataDownloadURL, out pupilDataHashID);
         string pupilReportDownloadURL = "";
         string pupilReportHashID = "";
         PerformanceTracking.Instance.GetPerformanceRecorder().SavePupilSizeDataReport(GameSystem.CurrentAssessmentGUID, out pupilReportDownloadURL, out pupilReportHashID, true);

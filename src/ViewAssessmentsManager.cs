@@ -392,7 +392,7 @@ public class ViewAssessmentsManager : MonoBehaviour
         dataText.text = "-";
     }
 
-    public void RetryGetUserLeadAssessmentSessions(GameSystem.GetUserAssessmentSessionsValues values, Action success)
+    public void RetryGetUserAssessmentSessions(GameSystem.GetUserAssessmentSessionsValues values, Action success)
     {
         GetUserAssessmentSessionsFailed(0, values, success);
     }
@@ -402,7 +402,7 @@ public class ViewAssessmentsManager : MonoBehaviour
         if(_retryNumber > maxRetryNumber)
         {
             GameSystem.RemoveLoadingPopup();
-            GameSystem.CreateServerErrorPopup(RetryGetUserLeadAssessmentSessions, values, success);
+            GameSystem.CreateServerErrorPopup(RetryGetUserAssessmentSessions, values, success);
         }
         else
         {
