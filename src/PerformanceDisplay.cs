@@ -329,7 +329,7 @@ public class PerformanceDisplay : MonoBehaviour
 
 	public void TurnOff()
 	{
-		base.gameObject.SetActive(value: false);
+		gameObject.SetActive(false);
 	}
 
 	/// <summary>
@@ -347,7 +347,7 @@ public class PerformanceDisplay : MonoBehaviour
 		{
 			for (int i = 0; i < m_displayObjects.Count; i++)
 			{
-				UnityEngine.Object.Destroy(m_displayObjects[i]);
+				Destroy(m_displayObjects[i]);
 			}
 			m_displayObjects.Clear();
 		}
@@ -429,11 +429,11 @@ public class PerformanceDisplay : MonoBehaviour
 		RenderGraph();
 		if (!m_showMultiTrackerLineLeft && m_trackerLineLeft.gameObject.activeSelf)
 		{
-			m_trackerLineLeft.gameObject.SetActive(value: false);
+			m_trackerLineLeft.gameObject.SetActive(false);
 		}
 		if (!m_showMultiTrackerLineRight && m_trackerLineRight.gameObject.activeSelf)
 		{
-			m_trackerLineRight.gameObject.SetActive(value: false);
+			m_trackerLineRight.gameObject.SetActive(false);
 		}
 	}
 
@@ -454,19 +454,19 @@ public class PerformanceDisplay : MonoBehaviour
 		switch (displayType)
 		{
 		case DisplayType.Overview:
-			m_reactionGraphData.m_graphRoot.gameObject.SetActive(value: false);
-			m_accuracyGraphData.m_graphRoot.gameObject.SetActive(value: false);
+			m_reactionGraphData.m_graphRoot.gameObject.SetActive(false);
+			m_accuracyGraphData.m_graphRoot.gameObject.SetActive(false);
 			ToggleGraphElements(toggle: false);
 			if (m_isCentreAssessment)
 			{
-				m_centreOverviewRoot.SetActive(value: true);
-				m_mainOverviewRoot.SetActive(value: false);
+				m_centreOverviewRoot.SetActive(true);
+				m_mainOverviewRoot.SetActive(false);
 				CreateCentreOverviewStats();
 			}
 			else
 			{
-				m_mainOverviewRoot.SetActive(value: true);
-				m_centreOverviewRoot.SetActive(value: false);
+				m_mainOverviewRoot.SetActive(true);
+				m_centreOverviewRoot.SetActive(false);
 				switch (PerformanceTracking.Instance.GetPerformanceRecorder().GetGraphData().m_trackingType)
 				{
 				case PerformanceRecorder.TrackingType.XAxis:
@@ -488,10 +488,10 @@ public class PerformanceDisplay : MonoBehaviour
 			break;
 		case DisplayType.OverallGraph:
 		{
-			m_mainOverviewRoot.SetActive(value: false);
-			m_centreOverviewRoot.SetActive(value: false);
-			m_reactionGraphData.m_graphRoot.gameObject.SetActive(value: false);
-			m_accuracyGraphData.m_graphRoot.gameObject.SetActive(value: false);
+			m_mainOverviewRoot.SetActive(false);
+			m_centreOverviewRoot.SetActive(false);
+			m_reactionGraphData.m_graphRoot.gameObject.SetActive(false);
+			m_accuracyGraphData.m_graphRoot.gameObject.SetActive(false);
 			ToggleGraphElements(toggle: true);
 			m_scrolling = 0.5f;
 			m_currentScroll = 0.5f;
@@ -508,21 +508,21 @@ public class PerformanceDisplay : MonoBehaviour
 			break;
 		}
 		case DisplayType.ReactionGraph:
-			m_mainOverviewRoot.SetActive(value: false);
-			m_centreOverviewRoot.SetActive(value: false);
-			m_accuracyGraphData.m_graphRoot.gameObject.SetActive(value: false);
+			m_mainOverviewRoot.SetActive(false);
+			m_centreOverviewRoot.SetActive(false);
+			m_accuracyGraphData.m_graphRoot.gameObject.SetActive(false);
 			ToggleGraphElements(toggle: false);
-			m_reactionGraphData.m_graphRoot.gameObject.SetActive(value: true);
+			m_reactionGraphData.m_graphRoot.gameObject.SetActive(true);
 			ResetReactionGraph();
 			AssessReactionGraph(AssessType.Combined);
 			SetupText(AssessType.Combined);
 			break;
 		case DisplayType.AccuracyGraph:
-			m_mainOverviewRoot.SetActive(value: false);
-			m_centreOverviewRoot.SetActive(value: false);
-			m_reactionGraphData.m_graphRoot.gameObject.SetActive(value: false);
+			m_mainOverviewRoot.SetActive(false);
+			m_centreOverviewRoot.SetActive(false);
+			m_reactionGraphData.m_graphRoot.gameObject.SetActive(false);
 			ToggleGraphElements(toggle: false);
-			m_accuracyGraphData.m_graphRoot.gameObject.SetActive(value: true);
+			m_accuracyGraphData.m_graphRoot.gameObject.SetActive(true);
 			ResetAccuracyGraph();
 			AssessAccuracyGraph(AssessType.Combined);
 			SetupText(AssessType.Combined);
@@ -602,7 +602,7 @@ public class PerformanceDisplay : MonoBehaviour
 				{
 					if (m_overallGraphScrollCanvas.GetChild(j).name == "NumberedSaccade(Clone)")
 					{
-						UnityEngine.Object.Destroy(m_overallGraphScrollCanvas.GetChild(j).gameObject);
+						Destroy(m_overallGraphScrollCanvas.GetChild(j).gameObject);
 					}
 				}
 				// Target 0 is the start position, so numbering begins at 1. The labels are also
@@ -610,7 +610,7 @@ public class PerformanceDisplay : MonoBehaviour
 				for (int k = 1; k < graphData.m_targetPointData.Count; k++)
 				{
 					Vector2 graphCoordinates = GetGraphCoordinates((graphData.m_trackingType != PerformanceRecorder.TrackingType.XAxis) ? graphData.m_targetPointData[k].m_position.y : graphData.m_targetPointData[k].m_position.x, graphData.m_targetPointData[k].m_time);
-					GameObject saccadeNumber = UnityEngine.Object.Instantiate(m_saccadeTextPrefab);
+					GameObject saccadeNumber = Instantiate(m_saccadeTextPrefab);
 					m_displayObjects.Add(saccadeNumber);
 					saccadeNumber.transform.SetParent(m_overallGraphScrollCanvas);
 					saccadeNumber.transform.localPosition = new Vector3(graphCoordinates.x, graphCoordinates.y, 5f);
@@ -628,7 +628,7 @@ public class PerformanceDisplay : MonoBehaviour
 			{
 				for (int l = 0; l < m_textObjects.Count; l++)
 				{
-					UnityEngine.Object.Destroy(m_textObjects[l]);
+					Destroy(m_textObjects[l]);
 				}
 				m_textObjects.Clear();
 			}
@@ -639,7 +639,7 @@ public class PerformanceDisplay : MonoBehaviour
 				// SetDisplayType builds them before calling this.
 				for (int m = 0; m < PerformanceTracking.Instance.GetPerformanceStats().GetOverallTotal(assessDisplayType) - 1; m++)
 				{
-					GameObject barLabel = UnityEngine.Object.Instantiate(m_reactionGraphData.m_textObject);
+					GameObject barLabel = Instantiate(m_reactionGraphData.m_textObject);
 					TextMeshProUGUI barLabelText = barLabel.GetComponent<TextMeshProUGUI>();
 					barLabelText.rectTransform.SetParent(m_reactionGraphData.m_scrollCanvas);
 					barLabelText.text = (m + 1).ToString();
@@ -651,7 +651,7 @@ public class PerformanceDisplay : MonoBehaviour
 			{
 				for (int n = 0; n < PerformanceTracking.Instance.GetPerformanceStats().GetOverallTotal(assessDisplayType) - 1; n++)
 				{
-					GameObject barLabel = UnityEngine.Object.Instantiate(m_accuracyGraphData.m_textObject);
+					GameObject barLabel = Instantiate(m_accuracyGraphData.m_textObject);
 					TextMeshProUGUI barLabelText = barLabel.GetComponent<TextMeshProUGUI>();
 					barLabelText.rectTransform.SetParent(m_accuracyGraphData.m_scrollCanvas);
 					barLabelText.text = (n + 1).ToString();
@@ -866,7 +866,7 @@ public class PerformanceDisplay : MonoBehaviour
 						PerformanceTracking.Instance.GetPerformanceStats().SetReactionSpeed(k, 0f, assessDisplayType);
 						if (PerformanceTracking.Instance.GetPerformanceStats().GetSlowReactionsBooleanList(assessDisplayType)[k])
 						{
-							PerformanceTracking.Instance.GetPerformanceStats().SetSlowReaction(k, assessDisplayType, value: false);
+							PerformanceTracking.Instance.GetPerformanceStats().SetSlowReaction(k, assessDisplayType, false);
 						}
 						if (renderGraph)
 						{
@@ -933,7 +933,7 @@ public class PerformanceDisplay : MonoBehaviour
 			// Sign of the landing relative to the target. It is passed as the arrow's starting
 			// height, so the arrow drops from the graph's top or bottom edge onto the landing
 			// point.
-			arrowStartHeight = ((!(landingOffset < 0f)) ? 1 : (-1));
+			arrowStartHeight = (landingOffset < 0f) ? -1 : 1;
 			shootType = ShootType.Overshoot;
 		}
 		else
@@ -949,7 +949,7 @@ public class PerformanceDisplay : MonoBehaviour
 				return false;
 			}
 			PerformanceTracking.Instance.GetPerformanceStats().SetUnderShoot(targetIndex, gain, assessDisplayType);
-			arrowStartHeight = ((!(landingOffset < 0f)) ? 1 : (-1));
+			arrowStartHeight = (landingOffset < 0f) ? -1 : 1;
 			shootType = ShootType.Undershoot;
 		}
 		if (renderGraph)
@@ -995,7 +995,7 @@ public class PerformanceDisplay : MonoBehaviour
 	{
 		Vector2 start = GetGraphCoordinates(pos, startTime);
 		Vector2 end = GetGraphCoordinates(pos, time);
-		GameObject arrow = UnityEngine.Object.Instantiate(reactionLine);
+		GameObject arrow = Instantiate(reactionLine);
 		m_displayObjects.Add(arrow);
 		if (!isPreEmpt)
 		{
@@ -1071,7 +1071,7 @@ public class PerformanceDisplay : MonoBehaviour
 			linePrefab = m_overshootLine;
 			parent = m_overshootRoot;
 		}
-		GameObject arrow = UnityEngine.Object.Instantiate(linePrefab);
+		GameObject arrow = Instantiate(linePrefab);
 		m_displayObjects.Add(arrow);
 		arrow.transform.SetParent(parent);
 		arrow.transform.position = Vector3.zero;
@@ -1135,7 +1135,7 @@ public class PerformanceDisplay : MonoBehaviour
 		{
 			linePrefab = m_overshootThresholdLine;
 		}
-		GameObject line = UnityEngine.Object.Instantiate(linePrefab);
+		GameObject line = Instantiate(linePrefab);
 		m_displayObjects.Add(line);
 		line.transform.SetParent(parent);
 		line.transform.position = Vector3.zero;
@@ -1189,7 +1189,7 @@ public class PerformanceDisplay : MonoBehaviour
 	{
 		for (int i = 0; i < m_reactionGraphObjects.Count; i++)
 		{
-			UnityEngine.Object.Destroy(m_reactionGraphObjects[i].gameObject);
+			Destroy(m_reactionGraphObjects[i].gameObject);
 		}
 		m_reactionGraphObjects.Clear();
 	}
@@ -1209,7 +1209,7 @@ public class PerformanceDisplay : MonoBehaviour
 				continue;
 			}
 			float reactionSpeed = performanceStats.GetReactionSpeed(i, assessDisplayType);
-			GameObject bar = UnityEngine.Object.Instantiate(m_reactionGraphData.m_barPrefab);
+			GameObject bar = Instantiate(m_reactionGraphData.m_barPrefab);
 			Image barImage = bar.GetComponent<Image>();
 			barImage.rectTransform.SetParent(m_reactionGraphData.m_scrollCanvas);
 			barImage.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, slotWidth * 0.3f);
@@ -1239,7 +1239,7 @@ public class PerformanceDisplay : MonoBehaviour
 	{
 		for (int i = 0; i < m_accuracyGraphObjects.Count; i++)
 		{
-			UnityEngine.Object.Destroy(m_accuracyGraphObjects[i].gameObject);
+			Destroy(m_accuracyGraphObjects[i].gameObject);
 		}
 		m_accuracyGraphObjects.Clear();
 	}
@@ -1255,7 +1255,7 @@ public class PerformanceDisplay : MonoBehaviour
 				continue;
 			}
 			float accuracy = performanceStats.GetAccuracy(i, assessDisplayType);
-			GameObject bar = UnityEngine.Object.Instantiate(m_accuracyGraphData.m_barPrefab);
+			GameObject bar = Instantiate(m_accuracyGraphData.m_barPrefab);
 			Image barImage = bar.GetComponent<Image>();
 			barImage.rectTransform.SetParent(m_accuracyGraphData.m_scrollCanvas);
 			barImage.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, slotWidth * 0.3f);
@@ -1297,15 +1297,15 @@ public class PerformanceDisplay : MonoBehaviour
 	{
 		if (zoomUI != null)
 		{
-			zoomUI.gameObject.SetActive(value: false);
+			zoomUI.gameObject.SetActive(false);
 		}
 		switch (m_displayType)
 		{
 		case DisplayType.Overview:
 			if (previousPageButton != null && nextPageButton != null)
 			{
-				previousPageButton.gameObject.SetActive(value: false);
-				nextPageButton.gameObject.SetActive(value: true);
+				previousPageButton.gameObject.SetActive(false);
+				nextPageButton.gameObject.SetActive(true);
 			}
 			break;
 		case DisplayType.OverallGraph:
@@ -1318,7 +1318,7 @@ public class PerformanceDisplay : MonoBehaviour
 			overallGraphToggles[1].gameObject.SetActive(m_isCentreAssessment || m_isSmoothPursuitAssessment);
 			if (zoomUI != null)
 			{
-				zoomUI.gameObject.SetActive(value: true);
+				zoomUI.gameObject.SetActive(true);
 			}
 			// A zoom change recentres the scroll and rebuilds the traces, marks and labels at the
 			// new width.
@@ -1351,15 +1351,15 @@ public class PerformanceDisplay : MonoBehaviour
 		case DisplayType.ReactionGraph:
 			if (previousPageButton != null && nextPageButton != null)
 			{
-				previousPageButton.gameObject.SetActive(value: true);
-				nextPageButton.gameObject.SetActive(value: true);
+				previousPageButton.gameObject.SetActive(true);
+				nextPageButton.gameObject.SetActive(true);
 			}
 			break;
 		case DisplayType.AccuracyGraph:
 			if (previousPageButton != null && nextPageButton != null)
 			{
-				previousPageButton.gameObject.SetActive(value: true);
-				nextPageButton.gameObject.SetActive(value: false);
+				previousPageButton.gameObject.SetActive(true);
+				nextPageButton.gameObject.SetActive(false);
 			}
 			break;
 		}
