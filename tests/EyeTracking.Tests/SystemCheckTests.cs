@@ -2,7 +2,7 @@ using System.Linq;
 using System.Threading;
 using Xunit;
 
-// The system check (PLAN.md job 3), run as a user does; a row's tick colour says done or not done.
+// The system check, run as a user does; a row's tick colour says done or not done.
 public class SystemCheckTests
 {
     const string Rows = "SystemCheck/systemCheckChecklistContainer/";
